@@ -1,0 +1,127 @@
+using System;
+using PacMap.General;
+
+namespace PacMap.Anonymize
+{
+  public class Anonymizator
+  {
+    private HashType hashType = AppSettings.HashingKind;
+    private string hashUserOptions = AppSettings.HashingKindExtended;
+
+    public Anonymizator()
+    {}
+
+    public Anonymizator(HashType hashingKind, string operations)
+    {
+      hashType = hashingKind;
+      hashUserOptions = operations;
+    }
+
+    /// <summary>
+    /// Tag either names the value kind through AnonimizatorInput or, as a boxed int, gives the byte
+    /// count of an unspecified run; any other tag counts as an unspecified run of size zero.
+    /// </summary>
+    public void AnonMap(object input, out object output, AnonymizationType type, object replacingWith, object tag)
+    {
+      output = null;
+      AnonimizatorInput realInput = AnonimizatorInput.Unspecified;
+      var reali = tag as AnonimizatorInput?;
+      if (reali != null) realInput = reali.Value;
+      
+      if (type == AnonymizationType.None) output = input;
+      else if (type == AnonymizationType.Static)
+      {
+        output = replacingWith;
+        // Only raw byte arrays are overwritten here, and they are changed in place; typed values
+        // just get replacingWith itself.
+        if (realInput == AnonimizatorInput.Unspecified)
+        {
+          var cast = input as byte[];
+          for (int i = 0; i < cast.Length; i++)
+          {
+            // replacingWith must be a boxed byte, because unboxing a boxed int into a byte throws.
+            cast[i] = (byte)replacingWith;
+          }
+          output = cast;
+        }
+      }
+      else if (type == AnonymizationType.Dynamic)
+      {
+        int size = 0;
+        if (realInput == AnonimizatorInput.BYTE) size = 1;
+        if (realInput == AnonimizatorInput.WORD) size = 2;
+        if (realInput == AnonimizatorInput.DWORD || realInput == AnonimizatorInput.IPv4) size = 4;
+        if (realInput == AnonimizatorInput.Unspecified) 
+        {
+          var realSt = tag as int?; 
+          size = (realSt==null)?0:realSt.GetValueOrDefault();
+        }
+                
+        // The inner generator picks a seed in 0..254, so at most 255 different random sequences
+        // can occur.
+        Random r = new Random(new Random().Next(255));
+        byte[] b = new byte[size];
+        // Next(255) yields 0..254, so the byte 255 never appears.
+        for (int i = 0; i <= size - 1; i++) b[i] = (byte)(r.Next(255));
+
+        if (realInput == AnonimizatorInput.BYTE) output = (int)b[0];
+        // The random bytes are joined big-endian, for example 0x12,0x34 give 0x1234.
+        if (realInput == AnonimizatorInput.WORD) output = (int)(b[0] << 8 | b[1]);
+        if (realInput == AnonimizatorInput.DWORD) output = (uint)(b[0] << 24 | b[1] << 16 | b[2] << 8 | b[3]);
+        if (realInput == AnonimizatorInput.IPv4) output = b.ConvertIPv4ToString();
+        if (realInput == AnonimizatorInput.Unspecified) output = b;
+      }
+      else if (type == AnonymizationType.Hash)
+      {
+        int size = 0;
+        if (realInput == AnonimizatorInput.BYTE) size = 1;
+        if (realInput == AnonimizatorInput.WORD) size = 2;
+        if (realInput == AnonimizatorInput.DWORD || realInput == AnonimizatorInput.IPv4) size = 4;
+        if (realInput == AnonimizatorInput.Unspecified)
+        {
+          var realSt = tag as int?;
+          size = (realSt == null) ? 0 : realSt.GetValueOrDefault();
+        }
+
+        byte[] b = new byte[size];
+        // Input has to be boxed with the exact type being unboxed here (byte, or int for WORD and
+        // DWORD), or the cast throws.
+        if (realInput == AnonimizatorInput.BYTE) b[0] = (byte)input;
+        if (realInput == AnonimizatorInput.WORD)
+        {
+          b[0] = (byte)(((int)(input) & 0x0000FF00) >> 8);
+          b[1] = (byte)(((int)(input) & 0x000000FF));
+        }
+        if (realInput == AnonimizatorInput.DWORD)
+        {
+          // Each byte is taken out in network order, for example 0x0A0B0C0D gives 0A,0B,0C,0D.
+          b[0] = (byte)(((int)(input) & 0xFF000000) >> 24);
+          b[1] = (byte)(((int)(input) & 0x00FF0000) >> 16);
+          b[2] = (byte)(((int)(input) & 0x0000FF00) >> 8);
+          b[3] = (byte)(((int)(input) & 0x000000FF));
+        }
+
+        if (realInput == AnonimizatorInput.Unspecified) b = input as byte[];
+
+        HashFunction hf = new HashFunction(hashType, hashUserOptions);
+
+        // IPv4 is left out here because it is hashed from its dotted-string form below.
+        if (realInput == AnonimizatorInput.BYTE ||
+        realInput == AnonimizatorInput.WORD || realInput == AnonimizatorInput.DWORD ||
+        realInput == AnonimizatorInput.Unspecified)
+        b = hf.HashThis(b);
+
+        if (realInput == AnonimizatorInput.BYTE) output = (int)b[0];
+        if (realInput == AnonimizatorInput.WORD) output = (int)(b[0] << 8 | b[1]);
+        if (realInput == AnonimizatorInput.DWORD) output = (int)(b[0] << 24 | b[1] << 16 | b[2] << 8 | b[3]);
+        if (realInput == AnonimizatorInput.Unspecified) output = b;
+        if (realInput == AnonimizatorInput.IPv4)
+        {
+          var realStr = input as string;
+          string s = (realStr == null) ? "0.0.0.0" : realStr;
+          output = (hf.HashThis(s.ConvertIPv4ToArray())).ConvertIPv4ToString();           
+        }
+      }
+    }
+  }
+}

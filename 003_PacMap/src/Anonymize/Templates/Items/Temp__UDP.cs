@@ -1,0 +1,422 @@
+using System;
+using System.Globalization;
+
+using System.Xml.Linq;
+
+using PacMap.Anonymize.Transactions;
+using PacMap.General;
+using PacMap.General.Masks;
+
+namespace PacMap.Anonymize.Templates.Items
+{
+    /// <summary>
+    /// Holds the UDP part of a template: actions for local, remote, source and destination ports
+    /// with a port mask each, plus how the payload is treated. Import reads them from "option"
+    /// children and Export writes them back under a "protocol" element named "UDP".
+    /// </summary>
+    public class Temp__UDP : Temp__base {
+        public Temp__UDP(Template owner) : base(owner) { }
+
+        /// <summary>
+        /// General and General_ReplaceWith are exposed here, but neither Import nor Export touches
+        /// them, so they keep their initial values None and 0x00.
+        /// </summary>
+        public AnonymizationType General { get { return ___Anon__UDP__General; } }
+        public byte General_ReplaceWith { get { return ___Anon__UDP__General_ReplaceWith; } }
+
+        public AnonValueTransaction Local { get { return ___Anon__UDP__Local; } }
+        public MaskPorts Local_Mask { get { return ___Anon__UDP__Local_Mask; } }
+        public AnonValueTransaction Remote { get { return ___Anon__UDP__Remote; } }
+        public MaskPorts Remote_Mask { get { return ___Anon__UDP__Remote_Mask; } }
+        public AnonValueTransaction Source { get { return ___Anon__UDP__Source; } }
+        public MaskPorts Source_Mask { get { return ___Anon__UDP__Source_Mask; } }
+        public AnonValueTransaction Destination { get { return ___Anon__UDP__Destination; } }
+        public MaskPorts Destination_Mask { get { return ___Anon__UDP__Destination_Mask; } }
+        public AnonContentType Content { get { return ___Anon__UDP__Content; } }
+        public byte Content_ReplaceWith { get { return ___Anon__UDP__Content_ReplaceWith; } }
+
+        /// <summary>
+        /// All rule fields are static, so every Temp__UDP instance shares one set of settings, and
+        /// an Import through any instance changes what every other instance reports and exports.
+        /// </summary>
+        static AnonymizationType ___Anon__UDP__General = AnonymizationType.None;
+        static byte ___Anon__UDP__General_ReplaceWith = 0x00;
+
+        static AnonValueTransaction ___Anon__UDP__Local = new AnonValueTransaction();
+        static AnonValueTransaction ___Anon__UDP__Remote = new AnonValueTransaction();
+        static AnonValueTransaction ___Anon__UDP__Source = new AnonValueTransaction();
+        static AnonValueTransaction ___Anon__UDP__Destination = new AnonValueTransaction();
+
+        static MaskPorts ___Anon__UDP__Local_Mask = new MaskPorts();
+        static MaskPorts ___Anon__UDP__Remote_Mask = new MaskPorts();
+        static MaskPorts ___Anon__UDP__Source_Mask = new MaskPorts();
+        static MaskPorts ___Anon__UDP__Destination_Mask = new MaskPorts();
+
+        static AnonContentType ___Anon__UDP__Content = AnonContentType.Standard;
+        static byte ___Anon__UDP__Content_ReplaceWith = 0x00;
+
+        public void Import(XElement element) {
+
+            if (element == null) { return; }
+
+            var options = element.Elements("option");
+            XElement localport = null;
+            XElement remoteport = null;
+            XElement sourceport = null;
+            XElement destinationport = null;
+            XElement content = null;
+
+            foreach (var option in options) {
+
+                // An option without a "name" attribute casts to null and matches none of the names
+                // below, so it is ignored. If a name appears more than once, the last element with
+                // that name wins.
+                var name = (string)option.Attribute("name");
+
+                if (name == "local-port") {
+                    localport = option; continue;
+                }
+
+                if (name == "remote-port") {
+                    remoteport = option; continue;
+                }
+
+                if (name == "source-port") {
+                    sourceport = option; continue;
+                }
+
+                if (name == "destination-port") {
+                    destinationport = option; continue;
+                }
+
+                if (name == "content") {
+                    content = option; continue;
+                }
+            }
+
+            // load local
+            if (localport != null) {
+
+                // read attributes
+                var commands = (string)localport.Attribute("value-action");
+                // A mask is only read after its value-action parses. A mask on an option with no
+                // value-action, or with a rejected one, is dropped without any error.
+                var mask = (string)localport.Attribute("mask");
+
+                // try parsing command and mask
+                if (commands != null) {
+                    var command = new AnonValueTransaction(commands);
+
+                    // commands are accepted
+                    if (command.IsCorrect) {
+                        // The action is stored before the mask is checked, so a bad mask leaves
+                        // the new action in place with the previous mask.
+                        ___Anon__UDP__Local = command;
+
+                        // try parsing mask
+                        if (mask != null) {
+                            var _msk = MaskPorts.Parse(mask);
+
+                            // command for mask can be parsed
+                            if (_msk.IsCorrect) {
+
+                                // mask length is valid
+                                if (_msk.IsEmpty || (!_msk.IsEmpty && _msk.Length == 2)) {
+                                    ___Anon__UDP__Local_Mask = _msk;
+                                }
+                                else {
+                                    AppSettings.AddNewError(
+                                        string.Format("UDP Local Port \"Mask length = 2\" was expected")
+                                        );
+                                }
+                            }
+                            // invalid mask
+                            else {
+                                AppSettings.AddNewError(
+                                    string.Format("UDP Local Port {0}", _msk.LastError)
+                                    );
+                            }
+                        }
+                    }
+                    // commands cannot be parsed
+                    else {
+                        // On a rejected command the earlier action and mask both stay, so one bad
+                        // entry does not reset the rule.
+                        AppSettings.AddNewError(
+                            string.Format("UDP Local Port {0}", command.LastError)
+                            );
+                    }
+                }
+            }
+
+            // load remote
+            if (remoteport != null) {
+
+                // read attributes
+                var commands = (string)remoteport.Attribute("value-action");
+                // Same steps as the local port. Only the target field and the error prefix differ.
+                var mask = (string)remoteport.Attribute("mask");
+
+                // try parsing command and mask
+                if (commands != null) {
+                    var command = new AnonValueTransaction(commands);
+
+                    // commands are accepted
+                    if (command.IsCorrect) {
+                        ___Anon__UDP__Remote = command;
+
+                        // try parsing mask
+                        if (mask != null) {
+                            var _msk = MaskPorts.Parse(mask);
+
+                            // command for mask can be parsed
+                            if (_msk.IsCorrect) {
+
+                                // mask length is valid
+                                if (_msk.IsEmpty || (!_msk.IsEmpty && _msk.Length == 2)) {
+                                    ___Anon__UDP__Remote_Mask = _msk;
+                                }
+                                else {
+                                    AppSettings.AddNewError(
+                                        string.Format("UDP Remote Port \"Mask length = 2\" was expected")
+                                        );
+                                }
+                            }
+                            // invalid mask
+                            else {
+                                AppSettings.AddNewError(
+                                    string.Format("UDP Remote Port {0}", _msk.LastError)
+                                    );
+                            }
+                        }
+                    }
+                    // commands cannot be parsed
+                    else {
+                        AppSettings.AddNewError(
+                            string.Format("UDP Remote Port {0}", command.LastError)
+                            );
+                    }
+                }
+            }
+
+            // load source
+            if (sourceport != null) {
+
+                // read attributes
+                var commands = (string)sourceport.Attribute("value-action");
+                // Same steps as the local port. Only the target field and the error prefix differ.
+                var mask = (string)sourceport.Attribute("mask");
+
+                // try parsing command and mask
+                if (commands != null) {
+                    var command = new AnonValueTransaction(commands);
+
+                    // commands are accepted
+                    if (command.IsCorrect) {
+                        ___Anon__UDP__Source = command;
+
+                        // try parsing mask
+                        if (mask != null) {
+                            var _msk = MaskPorts.Parse(mask);
+
+                            // command for mask can be parsed
+                            if (_msk.IsCorrect) {
+
+                                // mask length is valid
+                                if (_msk.IsEmpty || (!_msk.IsEmpty && _msk.Length == 2)) {
+                                    ___Anon__UDP__Source_Mask = _msk;
+                                }
+                                else {
+                                    AppSettings.AddNewError(
+                                        string.Format("UDP Source Port \"Mask length = 2\" was expected")
+                                        );
+                                }
+                            }
+                            // invalid mask
+                            else {
+                                AppSettings.AddNewError(
+                                    string.Format("UDP Source Port {0}", _msk.LastError)
+                                    );
+                            }
+                        }
+                    }
+                    // commands cannot be parsed
+                    else {
+                        AppSettings.AddNewError(
+                            string.Format("UDP Source Port {0}", command.LastError)
+                            );
+                    }
+                }
+            }
+
+            // load destination
+            if (destinationport != null) {
+
+                // read attributes
+                var commands = (string)destinationport.Attribute("value-action");
+                // Same steps as the local port. Only the target field and the error prefix differ.
+                var mask = (string)destinationport.Attribute("mask");
+
+                // try parsing command and mask
+                if (commands != null) {
+                    var command = new AnonValueTransaction(commands);
+
+                    // commands are accepted
+                    if (command.IsCorrect) {
+                        ___Anon__UDP__Destination = command;
+
+                        // try parsing mask
+                        if (mask != null) {
+                            var _msk = MaskPorts.Parse(mask);
+
+                            // command for mask can be parsed
+                            if (_msk.IsCorrect) {
+
+                                // mask length is valid
+                                if (_msk.IsEmpty || (!_msk.IsEmpty && _msk.Length == 2)) {
+                                    ___Anon__UDP__Destination_Mask = _msk;
+                                }
+                                else {
+                                    AppSettings.AddNewError(
+                                        string.Format("UDP Destination Port \"Mask length = 2\" was expected")
+                                        );
+                                }
+                            }
+                            // invalid mask
+                            else {
+                                AppSettings.AddNewError(
+                                    string.Format("UDP Destination Port {0}", _msk.LastError)
+                                    );
+                            }
+                        }
+                    }
+                    // commands cannot be parsed
+                    else {
+                        AppSettings.AddNewError(
+                            string.Format("UDP Destination Port {0}", command.LastError)
+                            );
+                    }
+                }
+            }
+
+            // import content
+            if (content != null) {
+
+                // "content-anon" chooses the payload treatment. "replace" is needed only when that
+                // treatment is Static.
+                var _tag = (string)content.Attribute("content-anon");
+                var _rep = (string)content.Attribute("replace");
+
+                if (_tag != null) {
+
+                    AnonContentType _value;
+                    if (_tag.TryParse_AnonMappingValue(out _value)) {
+
+                        // import dynamic
+                        if (_value == AnonContentType.Dynamic
+                            || _value == AnonContentType.Hash
+                            || _value == AnonContentType.Standard) {
+
+                            ___Anon__UDP__Content = _value;
+                        }
+                        else {
+
+                            // import static
+                            if (_value == AnonContentType.Static) {
+
+                                // check tag
+                                if (_rep != null) {
+
+                                    // set class value
+                                    ___Anon__UDP__Content = _value;
+
+                                    // check for replace value
+                                    byte _chk;
+                                    // A "0x" or "0X" prefix means hex, so "0x1F" gives 31. Any
+                                    // other text is read as decimal in the current culture, so
+                                    // "31" also gives 31.
+                                    if (_rep.StartsWith("0x", StringComparison.OrdinalIgnoreCase)) {
+                                        byte.TryParse(_rep.Substring(2), NumberStyles.HexNumber, CultureInfo.InvariantCulture, out _chk);
+                                    }
+                                    else {
+                                        byte.TryParse(_rep, out _chk);
+                                    }
+                                    // A failed TryParse sets _chk to 0, so text such as "0xZZ" or
+                                    // "300" silently becomes 0x00 and no error is logged.
+                                    ___Anon__UDP__Content_ReplaceWith = _chk;
+                                }
+                                else {
+                                    AppSettings.AddNewError("UDP Content Replace Tag is missing");
+                                }
+                            }
+                        }
+
+                    }
+                    else {
+                        AppSettings.AddNewError("UDP Content AnonMapping has bad value");
+                    }
+                }
+            }
+        }
+
+        public XElement Export() {
+
+            XElement result = new XElement("protocol");
+            result.SetAttributeValue("name", "UDP");
+
+            // An empty template exports only the bare "protocol" element with its name and no
+            // options.
+            if (this.template.IsEmpty) { return result; }
+
+            // create options
+            XElement opt1 = new XElement("option");
+            XElement opt2 = new XElement("option");
+            XElement opt3 = new XElement("option");
+            XElement opt4 = new XElement("option");
+            // All five options are always written, even for rules still at their defaults, so a
+            // round trip through Import keeps every field.
+            XElement opt5 = new XElement("option");
+
+            // write options
+            opt1.SetAttributeValue("name", "source-port");
+            opt2.SetAttributeValue("name", "destination-port");
+            opt3.SetAttributeValue("name", "local-port");
+            opt4.SetAttributeValue("name", "remote-port");
+            opt5.SetAttributeValue("name", "content");
+
+            // values
+            opt1.SetAttributeValue("value-action", ___Anon__UDP__Source.Command);
+            opt2.SetAttributeValue("value-action", ___Anon__UDP__Destination.Command);
+            opt3.SetAttributeValue("value-action", ___Anon__UDP__Local.Command);
+            opt4.SetAttributeValue("value-action", ___Anon__UDP__Remote.Command);
+            // The replace byte is written only for Static, matching Import, which reads it only in
+            // that case.
+            opt5.SetAttributeValue("content-anon", ___Anon__UDP__Content.ConvertToString());
+
+            if (___Anon__UDP__Content == AnonContentType.Static) {
+                // Hex is written with the "0x" prefix and no padding, so 15 becomes "0xF". The
+                // prefix is what makes Import take the hex branch.
+                opt5.SetAttributeValue("replace", string.Format("0x{0:X}", (byte)___Anon__UDP__Content_ReplaceWith));
+            }
+
+            // masks
+            opt1.SetAttributeValue("mask", ___Anon__UDP__Source_Mask.ToString());
+            opt2.SetAttributeValue("mask", ___Anon__UDP__Destination_Mask.ToString());
+            opt3.SetAttributeValue("mask", ___Anon__UDP__Local_Mask.ToString());
+            opt4.SetAttributeValue("mask", ___Anon__UDP__Remote_Mask.ToString());
+
+            // Options are appended in the order local, remote, source, destination, content, which
+            // differs from the order they were built in. Import finds each option by name, so the
+            // order only affects how the XML reads.
+            result.Add(opt3);
+            result.Add(opt4);
+            result.Add(opt1);
+            result.Add(opt2);
+            result.Add(opt5);
+
+            return result;
+
+        }
+
+    }
+}
