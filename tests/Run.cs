@@ -14,6 +14,11 @@ namespace Tests
 
         public static string Program(string exe, string workDir, params string[] args)
         {
+            return ProgramWithInput(exe, workDir, "", args);
+        }
+
+        public static string ProgramWithInput(string exe, string workDir, string input, params string[] args)
+        {
             var psi = new ProcessStartInfo("mono", "\"" + Bin(exe) + "\"")
             {
                 WorkingDirectory = workDir,
@@ -25,11 +30,18 @@ namespace Tests
             foreach (var a in args) psi.Arguments += " \"" + a.Replace("\"", "\\\"") + "\"";
             using (var p = System.Diagnostics.Process.Start(psi))
             {
+                p.StandardInput.Write(input);
                 p.StandardInput.Close();
                 string output = p.StandardOutput.ReadToEnd();
                 p.WaitForExit();
                 return output;
             }
+        }
+
+        /// <summary>The trace made for the tests (data/make_sample.py).</summary>
+        public static string Sample
+        {
+            get { return Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "data", "sample.pcap"); }
         }
 
         public static string TempDir()

@@ -19,6 +19,10 @@ namespace PacMap.Anonymize{
 		/// <summary>
 		/// Determines hash anonymization needed
 		/// </summary>
-        Hash
+        Hash,
+		/// <summary>
+		/// Determines that the address is hidden only in part, by its mask
+		/// </summary>
+		HidePartialIP
     }
 }

@@ -6,7 +6,6 @@ using System.Security.Cryptography;
 
 using PacMap.Protocols;
 
-using PacMap.Logging;
 using PacMap.Packet;
 
 namespace PacMap.Packet

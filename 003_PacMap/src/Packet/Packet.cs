@@ -3,7 +3,6 @@ using System.IO;
 using System.Linq;
 using System.Collections.Generic;
 using PacMap.Protocols;
-using PacMap.Protocols.ApplicationLayer;
 using PacMap.General;
 using System.Drawing;
 using PacMap.Anonymize.Templates;

@@ -5,6 +5,7 @@ using System.Linq;
 using PacMap.Anonymize;
 using PacMap.General;
 using PacMap.Packet;
+using HTTPRotator = PacMap.Anonymize.HTTPRotator;
 
 namespace PacMap.Protocols
 {

@@ -6,6 +6,7 @@ using System.Linq;
 using PacMap.Anonymize;
 using PacMap.General;
 using PacMap.Packet;
+using AnonType = PacMap.Anonymize.AnonymizationType;
 
 namespace PacMap.Protocols
 {

@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using PacMap.General;
-using PacMap.Logging;
 using PacMap.Packet;
 
 namespace PacMap.Protocols

@@ -265,7 +265,7 @@ namespace PacMap.Additionals.Exporting
                 if (i == 0)
                     writer.Write(leftedge);
                 else
-                    if (i == linesPos.Last())
+                    if (i == maxWidth - 1)
                         writer.Write(rightedge);
                     else
                         if (linesPos.Any(num => i == num))
@@ -415,8 +415,8 @@ namespace PacMap.Additionals.Exporting
             // Only the first `columns` entries are written, joined by the separator, with none
             // after the last value.
             for (int i = 1; i <= columns - 1; i++)
-                writer.Write("{0}{1}", collection[i - 1], defaultSeparator);
-            writer.Write("{0}", collection[columns - 1]);
+                writer.Write("{0}{1}", ConsoleGraphics.CleanColors(collection[i - 1]), defaultSeparator);
+            writer.Write("{0}", ConsoleGraphics.CleanColors(collection[columns - 1]));
         }
 
         /// <summary>
@@ -570,7 +570,7 @@ namespace PacMap.Additionals.Exporting
             }
             // The bordered plain-text format takes its widths from the content and not from the
             // ratios.
-            if (format == FileFormat.ODP_PRETTY_BASIC)
+            if (format == FileFormat.TXT)
                 Print(writer, true);
         }
 

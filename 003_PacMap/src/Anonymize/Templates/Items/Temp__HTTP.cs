@@ -7,7 +7,7 @@ using PacMap.Anonymize.HTTPRotator;
 using PacMap.Anonymize.Transactions;
 using PacMap.General;
 using PacMap.General.Masks;
-using PacMap.Protocols.HTTP;
+using static PacMap.Protocols.HTTP;
 
 namespace PacMap.Anonymize.Templates.Items
 {
