@@ -27,7 +27,7 @@ namespace Tests
         {
             string output = PacMap(Run.Sample);
             Assert.Contains("File: sample.pcap", output);
-            Assert.Contains("Size: 618 bytes", output);
+            Assert.Contains("Size: 640 bytes", output);
             Assert.Contains("Total Packets: 6", output);
             Assert.Contains("Unique Communications: 4", output);
             Assert.Matches(@"192\.168\.1\.10 +93\.184\.216\.34 +50000 +80 +3", output);

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 
@@ -7,19 +8,25 @@ namespace Tests
     /// <summary>Starts a built program under Mono, as its README start command does.</summary>
     public static class Run
     {
-        public static string Bin(string exe)
-        {
-            return Path.Combine(AppDomain.CurrentDomain.BaseDirectory, exe);
-        }
-
         public static string Program(string exe, string workDir, params string[] args)
         {
-            return ProgramWithInput(exe, workDir, "", args);
+            return Start(exe, workDir, "", null, args);
         }
 
         public static string ProgramWithInput(string exe, string workDir, string input, params string[] args)
         {
-            var psi = new ProcessStartInfo("mono", "\"" + Bin(exe) + "\"")
+            return Start(exe, workDir, input, null, args);
+        }
+
+        /// <summary>Packet Mapper with the application-data folder under configHome.</summary>
+        public static string PacMap(string configHome, string workDir, params string[] args)
+        {
+            return Start("PacMap.exe", workDir, "", new Dictionary<string, string> { { "XDG_CONFIG_HOME", configHome } }, args);
+        }
+
+        public static string Start(string exe, string workDir, string input, IDictionary<string, string> environment, string[] args)
+        {
+            var psi = new ProcessStartInfo("mono", "\"" + Path.Combine(AppDomain.CurrentDomain.BaseDirectory, exe) + "\"")
             {
                 WorkingDirectory = workDir,
                 UseShellExecute = false,
@@ -27,8 +34,12 @@ namespace Tests
                 RedirectStandardError = true,
                 RedirectStandardInput = true
             };
+            // Packet Mapper keeps its defaults in the application-data folder: each run gets its own.
+            psi.EnvironmentVariables["XDG_CONFIG_HOME"] = TempDir();
+            if (environment != null)
+                foreach (var pair in environment) psi.EnvironmentVariables[pair.Key] = pair.Value;
             foreach (var a in args) psi.Arguments += " \"" + a.Replace("\"", "\\\"") + "\"";
-            using (var p = System.Diagnostics.Process.Start(psi))
+            using (var p = Process.Start(psi))
             {
                 p.StandardInput.Write(input);
                 p.StandardInput.Close();

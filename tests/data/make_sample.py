@@ -36,7 +36,7 @@ def frame(outgoing, ip, seconds):
 
 
 LOCAL, WEB, DNS = "192.168.1.10", "93.184.216.34", "8.8.8.8"
-request = b"GET /index.html HTTP/1.1\r\nHost: www.example.com\r\nCookie: id=42\r\n\r\n"
+request = b"GET /index.html HTTP/1.1\r\nHost: www.example.com\r\nUser-Agent: test/1.0\r\nCookie: id=42\r\n\r\n"
 response = (b"HTTP/1.1 200 OK\r\nDate: Mon, 14 Dec 2026 10:00:00 GMT\r\n"
             b"Expires: Tue, 15 Dec 2026 10:00:00 GMT\r\nSet-Cookie: id=42\r\n\r\nhello")
 ipv6 = (bytes.fromhex("60000000") + struct.pack("!HBB", 0, 59, 64)

@@ -32,6 +32,8 @@ namespace PacMap.Anonymize
       else if (type == AnonymizationType.Static)
       {
         output = replacingWith;
+        // A number keeps the type of its input, so the caller unboxes what it handed in.
+        if (input is int || input is uint) output = Convert.ChangeType(replacingWith, input.GetType());
         // Only raw byte arrays are overwritten here, and they are changed in place; typed values
         // just get replacingWith itself.
         if (realInput == AnonimizatorInput.Unspecified)
@@ -84,9 +86,9 @@ namespace PacMap.Anonymize
         }
 
         byte[] b = new byte[size];
-        // Input has to be boxed with the exact type being unboxed here (byte, or int for WORD and
-        // DWORD), or the cast throws.
-        if (realInput == AnonimizatorInput.BYTE) b[0] = (byte)input;
+        // A DWORD comes as uint; its bits are taken as an int.
+        if (input is uint) input = unchecked((int)(uint)input);
+        if (realInput == AnonimizatorInput.BYTE) b[0] = Convert.ToByte(input);
         if (realInput == AnonimizatorInput.WORD)
         {
           b[0] = (byte)(((int)(input) & 0x0000FF00) >> 8);
@@ -113,7 +115,7 @@ namespace PacMap.Anonymize
 
         if (realInput == AnonimizatorInput.BYTE) output = (int)b[0];
         if (realInput == AnonimizatorInput.WORD) output = (int)(b[0] << 8 | b[1]);
-        if (realInput == AnonimizatorInput.DWORD) output = (int)(b[0] << 24 | b[1] << 16 | b[2] << 8 | b[3]);
+        if (realInput == AnonimizatorInput.DWORD) output = (uint)(b[0] << 24 | b[1] << 16 | b[2] << 8 | b[3]);
         if (realInput == AnonimizatorInput.Unspecified) output = b;
         if (realInput == AnonimizatorInput.IPv4)
         {

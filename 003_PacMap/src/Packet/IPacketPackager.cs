@@ -21,5 +21,9 @@ namespace PacMap.Packet
         bool PrintTraceFileContent(FileInfo input);
 
         bool PrintSimplePacketInfo(FileInfo input);
+
+        bool Anonmap();
+
+        bool Save(string filename);
     }
 }

@@ -324,8 +324,8 @@ namespace PacMap.Protocols
 			{
 				HTTPRotator.Rotator rotator = null;
 				
-				// A recognized command always has a matching case, so the rotator is set before it
-				// is used.
+				// A recognized command always has a matching case; the rotator stays null when the
+				// template has none for the command.
 				switch (this.actualCommand)
 				{
 					case CommandsEnum.Get:
@@ -379,7 +379,8 @@ namespace PacMap.Protocols
 					__http_setCookie = packet.AnonSettings.HTTP.HTTP_Cookies.Run(__http_setCookie);
 				}
 				
-				headerCollection = rotator.Rotate(headerCollection).ToArray<string>();
+				if (rotator != null)
+					headerCollection = rotator.Rotate(headerCollection).ToArray<string>();
 				
 				UpdateSpecialDataFields();
 				

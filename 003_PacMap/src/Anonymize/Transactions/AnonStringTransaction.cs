@@ -311,9 +311,8 @@ namespace PacMap.Anonymize.Transactions
                         }
 
                         // groups[1].Length must equal 3 here, yet only its first character is
-                        // used. "REPLACE(abc,*)" therefore does not match this branch. Because the
-                        // case is fixed (byFixed is passed as true with byRandom false), the
-                        // chosen range is left as it was.
+                        // used. "REPLACE(abc,*)" therefore does not match this branch. The
+                        // characters of the set are replaced by that fixed character.
                         if (groups.Count() == 2 && IsAbc123Command(groups[0]) && groups[1].Length == 3)
                         {
                             #region REPLACE(ABC,c) or REPLACE(abc123,c)
@@ -1263,7 +1262,11 @@ namespace PacMap.Anonymize.Transactions
                 foreach (KeyValuePair<int, bool> rnditem in toAnonymize)
                 {
                     char ch = '\0';
-                    if (rnditem.Value)
+                    if (rnditem.Value && byFixed)
+                    {
+                        ch = character;
+                    }
+                    else if (rnditem.Value)
                     {
                         // Each marked character is replaced independently. A replacement set with
                         // 62 characters gives about a 1 in 62 chance that a character stays the
