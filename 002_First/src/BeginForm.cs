@@ -153,7 +153,12 @@ namespace First
         /* ----------------------------------------------- */
         private void mainPanel_Click_Home(object sender, EventArgs e)
         {
-            Process.Start("http://www.homepage.example");
+            string homepage = "http://www.homepage.example";
+            // Mono on Unix does not hand a URL to the desktop's opener, so the opener is started by name there.
+            if (Environment.OSVersion.Platform == PlatformID.Unix)
+                Process.Start("xdg-open", homepage);
+            else
+                Process.Start(homepage);
         }
         /* ----------------------------------------------- */
         private void mainPanel_Click_Install(object sender, EventArgs e)

@@ -338,7 +338,7 @@ namespace First
             Action a;
             a = () =>
                 {
-                    FileInfo info = new FileInfo(DESTINATION + "\\Pacmap.exe");
+                    FileInfo info = new FileInfo(DESTINATION + "\\PacMap.exe");
                     info.Delete();
                     
                 };

@@ -224,7 +224,7 @@ namespace First
         /// </summary>
         private void installButton_Click(object sender, EventArgs e)
         {
-            if (whattodo == Installer.WhatToDo.New || whattodo == Installer.WhatToDo.Upgrade)
+            if (whattodo == Installer.WhatToDo.Install || whattodo == Installer.WhatToDo.Upgrade)
                 ActionInstall();
             else if (whattodo == Installer.WhatToDo.Uninstall)
                 ActionUninstall();

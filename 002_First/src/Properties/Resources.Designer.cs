@@ -53,6 +53,16 @@ namespace First.Properties {
         /// <summary>
         ///   Looks up a localized resource of type System.Drawing.Bitmap.
         /// </summary>
+        internal static System.Drawing.Bitmap branoto {
+            get {
+                object obj = ResourceManager.GetObject("branoto", resourceCulture);
+                return ((System.Drawing.Bitmap)(obj));
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized resource of type System.Drawing.Bitmap.
+        /// </summary>
         internal static System.Drawing.Bitmap copying {
             get {
                 object obj = ResourceManager.GetObject("copying", resourceCulture);
