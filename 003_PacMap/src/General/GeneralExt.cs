@@ -169,15 +169,8 @@ namespace PacMap.General
         public static void MakeConsoleLine(bool isPrinting, bool isDouble, TextWriter writer)
         {
             string rule = new string(isDouble ? '═' : '─', Program.ConsoleMaxX - 1);
-            if (isPrinting)
-            {
-                writer.WriteLine(rule);
-                return;
-            }
-            ConsoleColor original = Console.ForegroundColor;
-            Console.ForegroundColor = ConsoleColor.DarkGray;
-            Console.WriteLine(rule);
-            Console.ForegroundColor = original;
+            if (isPrinting) writer.WriteLine(rule);
+            else ConsoleGraphics.ColoredWriteLine("$08" + rule);
         }
     }
 }
