@@ -14,7 +14,7 @@ namespace Tests
             {
                 "ignored before any title",
                 "[First]",
-                "touch one",
+                "touch one 'a  b'",
                 ";Test.Exists(one)[\"one was not made\"]",
                 "[Empty]",
                 "[Second]",
@@ -27,6 +27,7 @@ namespace Tests
             });
             string output = Run.Program("UnixSetuper.exe", dir, "setup.txt");
 
+            Assert.True(File.Exists(Path.Combine(dir, "a  b")));
             Assert.True(File.Exists(Path.Combine(dir, "two")));
             Assert.False(File.Exists(Path.Combine(dir, "skipped")));
             Assert.False(File.Exists(Path.Combine(dir, "three")));

@@ -133,28 +133,29 @@ namespace UnixSetuper
                     {
                         if(this.CheckForTest(cmd) == false)
                         {
-                            Process p = new Process();
-
-                            ProcessStartInfo psi = new ProcessStartInfo(this.executable);
-                            // The command is wrapped in single quotes, so a command holding its
-                            // own single quote changes how bash splits it. Every command sends
-                            // stdout to the same file, which each run overwrites.
-                            psi.Arguments = String.Format("-c '{0} > {1}'", cmd, output);
-                            psi.WorkingDirectory = workingDirectory.FullName;
-                            psi.UseShellExecute = false;
-                            psi.CreateNoWindow = false;
-
-                            p.StartInfo = psi;
-
-                            // A process that cannot start is ignored and the section still counts
-                            // as passing; only a failed test marks it as failed.
-                            try
+                            using (Process p = new Process())
                             {
-                                p.Start();
-                                p.WaitForExit();
-                            }
-                            catch
-                            {
+                                ProcessStartInfo psi = new ProcessStartInfo(this.executable);
+                                // The command is wrapped in single quotes, each of its own single
+                                // quotes written as '\'' so that bash gets the line as it is. Every
+                                // command sends stdout to the same file, which each run overwrites.
+                                psi.Arguments = String.Format("-c '{0} > {1}'", cmd.Replace("'", "'\\''"), output);
+                                psi.WorkingDirectory = workingDirectory.FullName;
+                                psi.UseShellExecute = false;
+                                psi.CreateNoWindow = false;
+
+                                p.StartInfo = psi;
+
+                                // A process that cannot start is ignored and the section still counts
+                                // as passing; only a failed test marks it as failed.
+                                try
+                                {
+                                    p.Start();
+                                    p.WaitForExit();
+                                }
+                                catch
+                                {
+                                }
                             }
                         }
                         else

@@ -52,7 +52,7 @@ namespace UnixSetuper.Tracer
             this.actuallyWritingonSTDOUT = activated;
 
             this.InitializeObject();
-            this.NewOperation();
+            this.NewOperation(title);
         }
 
         /// <summary>
