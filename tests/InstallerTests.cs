@@ -48,6 +48,7 @@ namespace Tests
             Wizard.Registered(null, null);
             string folder = Path.Combine(Run.TempDir(), "Packet Mapper");
             var dialogs = new List<string>();
+            bool entered = true;
             bool result = Wizard.Play(dialogs,
                 Wizard.Click("contentText"),
                 Wizard.Click("destinationText"),
@@ -56,9 +57,15 @@ namespace Tests
                 window => { ((DestinationMenu)Wizard.Find(window, "destinationMenu")).Path = folder; return true; },
                 Wizard.Click("confirmButton"),
                 Wizard.Shows("statusText", "Success."),
+                window =>
+                {
+                    try { return Wizard.Raise(window, "installMenu", "OnEnter"); }
+                    catch (System.Reflection.TargetInvocationException) { entered = false; return true; }
+                },
                 Wizard.Click("exitText"));
 
             Assert.True(result);
+            Assert.True(entered);
             Assert.Single(dialogs);
             Assert.Equal(File.ReadAllBytes(PacMapBuilt), File.ReadAllBytes(Path.Combine(folder, "PacMap.exe")));
             Assert.Contains("PacMap.exe -h shows the options", Run.Start(Path.Combine(folder, "PacMap.exe"), folder, "", null, new string[0]));

@@ -101,13 +101,16 @@ namespace Tests
         /// <summary>A step: clicks the named control once it is there and visible.</summary>
         public static Func<BeginForm, bool> Click(string name)
         {
-            return window =>
-            {
-                Control control = Find(window, name);
-                if (control == null || !control.Visible) return false;
-                typeof(Control).GetMethod("OnClick", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(control, new object[] { EventArgs.Empty });
-                return true;
-            };
+            return window => Raise(window, name, "OnClick");
+        }
+
+        /// <summary>Raises an event such as OnClick or OnEnter on the named control once it is there and visible.</summary>
+        public static bool Raise(BeginForm window, string name, string raiser)
+        {
+            Control control = Find(window, name);
+            if (control == null || !control.Visible) return false;
+            typeof(Control).GetMethod(raiser, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(control, new object[] { EventArgs.Empty });
+            return true;
         }
 
         /// <summary>A step: waits until the named control shows the text.</summary>

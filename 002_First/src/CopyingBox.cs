@@ -68,13 +68,14 @@ namespace First
             this.Prepare();
         }
         /// <summary>
-        /// Clearing goes through the current frame, which after the first tick is a stored frame
-        /// from the collection.
+        /// Clears only the blank starting frame; after the first tick the current frame is a stored
+        /// frame from the collection, which must keep its picture.
         /// </summary>
         private void Clear()
         {
             lock (this)
             {
+                if (!collection.Contains(frame))
                 for (int i = 1; i <= MAX_Y; i++)
                     for (int j = 1; j <= MAX_X; j++)
                         frame.SetPixel(j - 1, i - 1, Color.Transparent);

@@ -87,11 +87,13 @@ namespace First
         {
             // Cancelling the dialog leaves SelectedPath at the value assigned below, so Path is
             // rewritten with its old value.
-            FolderBrowserDialog fbd = new FolderBrowserDialog();
-            fbd.SelectedPath = Path;
+            using (FolderBrowserDialog fbd = new FolderBrowserDialog())
+            {
+                fbd.SelectedPath = Path;
 
-            fbd.ShowDialog();
-            Path = fbd.SelectedPath;
+                fbd.ShowDialog();
+                Path = fbd.SelectedPath;
+            }
         }
 
         /* ----------------------------------------------------- */
@@ -116,6 +118,7 @@ namespace First
             {
                 Font f = label.Font;
                 label.Font = new Font(f, FontStyle.Bold);
+                if (f != label.Font && f != label.Parent.Font) f.Dispose();
                 label.ForeColor = Color.White;
                 this.Cursor = Cursors.Hand;
             }
@@ -129,6 +132,7 @@ namespace First
             {
                 Font f = label.Font;
                 label.Font = new Font(f, FontStyle.Regular);
+                if (f != label.Font && f != label.Parent.Font) f.Dispose();
                 // Restores the configured colour rather than the designer's white.
                 label.ForeColor = forecolor;
                 this.Cursor = Cursors.Default;

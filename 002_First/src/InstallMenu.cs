@@ -233,50 +233,51 @@ namespace First
 
             System.ComponentModel.RunWorkerCompletedEventHandler completeHandler = (object sender, System.ComponentModel.RunWorkerCompletedEventArgs e) =>
                 {
-                    try
+                    // The closing pauses run on a thread of their own, so the window keeps painting.
+                    new Thread(() =>
                     {
+                        try
+                        {
+                            Thread.Sleep(2000);
+                            Action finishingProgress = () =>
+                                {
+                                    var cont = (Panel)statusPanel.Controls.Find("progressPanel", true).First();
+                                    statusPanel.Controls.Remove(cont);
+                                    // progressItem becomes null after this; the Enter handler skips
+                                    // it from then on.
+                                    progressItem.Dispose();
+                                    progressItem = null;
+                                    copyingItem.EndAnimation();
+                                };
+                            if (InvokeRequired)
+                                Invoke(finishingProgress);
+                            else
+                                finishingProgress();
 
-                        // RunWorkerCompleted runs on the UI thread when the worker was started
-                        // there, so these sleeps pause the interface.
-                        Thread.Sleep(2000);
-                        Action finishingProgress = () =>
-                            {
-                                var cont = (Panel)statusPanel.Controls.Find("progressPanel", true).First();
-                                statusPanel.Controls.Remove(cont);
-                                // progressItem becomes null after this, so a later Enter event,
-                                // whose handler calls progressItem.Update, would throw.
-                                progressItem.Dispose();
-                                progressItem = null;
-                                copyingItem.EndAnimation();
-                            };
-                        if (InvokeRequired)
-                            Invoke(finishingProgress);
-                        else
-                            finishingProgress();
+                            Thread.Sleep(1000);
 
-                        Thread.Sleep(1000);
-
-                        Action finishingIcons = () =>
-                            {
-                                var cont = (PictureBox)copyingBox.Controls.Find("box", true).First();
-                                cont.Image = null;
-                                copyingBox.Controls.Remove(cont);
-                                copyingItem.Dispose();
-                                copyingItem = null;
-                                exitText.Visible = true;
-                                // Raised from inside the UI-thread action so that the completion
-                                // handler sees isCorrect and errorText after every step has run.
-                                OnOperationCompleted();
-                            };
-                        if (InvokeRequired)
-                            Invoke(finishingIcons);
-                        else
-                            finishingIcons();
-                    }
-                    catch
-                    {
-                        isCorrect = false;
-                    }
+                            Action finishingIcons = () =>
+                                {
+                                    var cont = (PictureBox)copyingBox.Controls.Find("box", true).First();
+                                    cont.Image = null;
+                                    copyingBox.Controls.Remove(cont);
+                                    copyingItem.Dispose();
+                                    copyingItem = null;
+                                    exitText.Visible = true;
+                                    // Raised from inside the UI-thread action so that the completion
+                                    // handler sees isCorrect and errorText after every step has run.
+                                    OnOperationCompleted();
+                                };
+                            if (InvokeRequired)
+                                Invoke(finishingIcons);
+                            else
+                                finishingIcons();
+                        }
+                        catch
+                        {
+                            isCorrect = false;
+                        }
+                    }) { IsBackground = true }.Start();
                 };
 
 
@@ -301,6 +302,7 @@ namespace First
         {
             Font old = exitText.Font;
             exitText.Font = new Font(old, FontStyle.Bold);
+            if (old != exitText.Font && old != exitText.Parent.Font) old.Dispose();
             exitText.ForeColor = Color.White;
             this.Cursor = Cursors.Hand;
         }
@@ -311,6 +313,7 @@ namespace First
         {
             Font old = exitText.Font;
             exitText.Font = new Font(old, FontStyle.Regular);
+            if (old != exitText.Font && old != exitText.Parent.Font) old.Dispose();
             exitText.ForeColor = forecolor;
             this.Cursor = Cursors.Default;
         }
@@ -357,7 +360,8 @@ namespace First
         #region InstallMenu_Enter
         private void InstallMenu_Enter(object sender, EventArgs e)
         {
-            progressItem.Update(0);
+            if (progressItem != null)
+                progressItem.Update(0);
         }
         #endregion
 

@@ -146,12 +146,18 @@ namespace First
             RegistryKey software = Registry.LocalMachine.OpenSubKey("Software", false);
             try
             {
-                software = software.OpenSubKey(pacmap);
+                using (RegistryKey root = software)
+                    software = root.OpenSubKey(pacmap);
                 string s = (string)software.GetValue("name");
             }
             catch
             {
                 result = false;
+            }
+            finally
+            {
+                if (software != null)
+                    software.Close();
             }
             return result;
         }
@@ -166,12 +172,18 @@ namespace First
             RegistryKey software = Registry.LocalMachine.OpenSubKey("Software", false);
             try
             {
-                software = software.OpenSubKey(pacmap);
+                using (RegistryKey root = software)
+                    software = root.OpenSubKey(pacmap);
                 path = (string)software.GetValue("path");
             }
             catch
             {
                 result = false;
+            }
+            finally
+            {
+                if (software != null)
+                    software.Close();
             }
 
             return result;
@@ -188,12 +200,18 @@ namespace First
             RegistryKey software = Registry.LocalMachine.OpenSubKey("Software", false);
             try
             {
-                software = software.OpenSubKey(pacmap);
+                using (RegistryKey root = software)
+                    software = root.OpenSubKey(pacmap);
                 bytes = (byte[])software.GetValue("version");
             }
             catch
             {
                 res = false;
+            }
+            finally
+            {
+                if (software != null)
+                    software.Close();
             }
             if (res)
             {

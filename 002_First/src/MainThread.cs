@@ -88,15 +88,17 @@ namespace First
             newInstance.InitializeThread();
 
             // Busy loop, so it keeps a CPU core busy until exit. Exceptions raised by handlers
-            // during DoEvents are discarded so that the loop keeps running.
+            // during DoEvents are shown as Windows Forms shows them, and the loop keeps running.
             while (newInstance.IsExitting == false)
             {
                 try
                 {
                     Application.DoEvents();
                 }
-                catch
-                {}
+                catch (Exception error)
+                {
+                    Application.OnThreadException(error);
+                }
             }
 
             // mainWindow is set by InitializeThread, so it is non-null by this point.

@@ -86,8 +86,12 @@ namespace First
         {
             control.Controls.Add(this.box);
         }
+        /// <summary>
+        /// Clears only the blank starting frame, never a stored frame from the collection.
+        /// </summary>
         private void Clear()
         {
+            if (!collection.Contains(frame))
             for (int i = 1; i <= MAX_Y; i++)
                 for (int j = 1; j <= MAX_X; j++)
                     frame.SetPixel(j - 1, i - 1, Color.Transparent);
@@ -144,9 +148,8 @@ namespace First
             }
         }
         /// <summary>
-        /// Steps one frame every six TIME units and stops after drawing the frame equal to span.Y;
-        /// if the direction moves away from span.Y, it walks off the frames and the throw ends the
-        /// loop.
+        /// Steps one frame every six TIME units toward span.Y and stops after drawing it, whatever
+        /// IsStandard is set to meanwhile.
         /// </summary>
         private void MakeLoop()
         {
@@ -159,7 +162,7 @@ namespace First
                     Thread.Sleep(time * 6);
                     if (index == this.span.Y)
                         this.loop = false;
-                    if (this.isStandard)
+                    if (index < this.span.Y)
                         index++;
                     else
                         index--;

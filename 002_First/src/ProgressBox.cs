@@ -56,9 +56,11 @@ namespace First
             // Percentage is not clamped, so 50 fills 240 pixels and values above 100 paint past
             // the panel edge.
             double percent = ((double)this.percentage) / 100;
-            Brush brush = new SolidBrush(forecolor);
-            Rectangle rect = new Rectangle(0, 0, (int)(MAX_X * percent), MAX_Y);
-            e.Graphics.FillRectangle(brush, rect);
+            using (Brush brush = new SolidBrush(forecolor))
+            {
+                Rectangle rect = new Rectangle(0, 0, (int)(MAX_X * percent), MAX_Y);
+                e.Graphics.FillRectangle(brush, rect);
+            }
         }
         /// <summary>
         /// May be called from any thread; the stored value is written first so the repaint
@@ -68,8 +70,8 @@ namespace First
         {
             this.percentage = percentage;
             var invoke = new Action(() => {
-                this.panel.Update();
                 this.panel.Invalidate();
+                this.panel.Update();
             });
             if (this.panel.InvokeRequired)
                 this.panel.Invoke(invoke);

@@ -162,38 +162,42 @@ namespace First
             // before it is removed and the exit link appears.
             RunWorkerCompletedEventHandler end = delegate(object sender, RunWorkerCompletedEventArgs e)
             {
-                try
+                // The closing pauses run on a thread of their own, so the window keeps painting.
+                new Thread(() =>
                 {
-                    Thread.Sleep(2000);
-                    Action delete = delegate
-                        {
-                            // The bar panel is found by the name ProgressBox gives it, and First
-                            // throws if it is not present.
-                            Panel tmpPanel = (Panel)this.statusPanel.Controls.Find("progressPanel", true).First();
-                            this.statusPanel.Controls.Remove(tmpPanel);
-                            this.progressItem.Dispose();
-                            this.progressItem = null;
-                        };
-                    if (this.InvokeRequired)
-                        this.Invoke(delete);
-                    else
-                        delete();
-                    Thread.Sleep(1000);
-                    Action completed = delegate
+                    try
                     {
-                        exitText.Visible = true;
-                        OnOperationCompleted();
-                    };
+                        Thread.Sleep(2000);
+                        Action delete = delegate
+                            {
+                                // The bar panel is found by the name ProgressBox gives it, and First
+                                // throws if it is not present.
+                                Panel tmpPanel = (Panel)this.statusPanel.Controls.Find("progressPanel", true).First();
+                                this.statusPanel.Controls.Remove(tmpPanel);
+                                this.progressItem.Dispose();
+                                this.progressItem = null;
+                            };
+                        if (this.InvokeRequired)
+                            this.Invoke(delete);
+                        else
+                            delete();
+                        Thread.Sleep(1000);
+                        Action completed = delegate
+                        {
+                            exitText.Visible = true;
+                            OnOperationCompleted();
+                        };
 
-                    if (this.InvokeRequired)
-                        this.Invoke(completed);
-                    else
-                        completed();
-                }
-                catch
-                {
-                    this.isCorrect = false;
-                }
+                        if (this.InvokeRequired)
+                            this.Invoke(completed);
+                        else
+                            completed();
+                    }
+                    catch
+                    {
+                        this.isCorrect = false;
+                    }
+                }) { IsBackground = true }.Start();
             };
             var back = new BackgroundWorker();
             back.WorkerSupportsCancellation = false;
@@ -239,12 +243,13 @@ namespace First
             }
         }
         /// <summary>
-        /// Each hover builds a new Font, and the old one is never disposed.
+        /// Each hover builds a new Font and disposes the one it built before.
         /// </summary>
         private void exitText_MouseEnter(object sender, EventArgs e)
         {
             var font = this.exitText.Font;
             this.exitText.Font = new Font(font, FontStyle.Bold);
+            if (font != this.exitText.Font && font != this.exitText.Parent.Font) font.Dispose();
             this.exitText.ForeColor = Color.White;
             this.Cursor = Cursors.Hand;
         }
@@ -252,6 +257,7 @@ namespace First
         {
             var font = this.exitText.Font;
             this.exitText.Font = new Font(font, FontStyle.Regular);
+            if (font != this.exitText.Font && font != this.exitText.Parent.Font) font.Dispose();
             this.exitText.ForeColor = forecolor;
             this.Cursor = Cursors.Default;
         }

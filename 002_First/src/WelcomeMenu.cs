@@ -162,7 +162,6 @@ namespace First
                 Font font = label.Font;
                 if (isOn)
                 {
-                    // A new Font is created on every hover, and the old one is not disposed here.
                     label.Font = new Font(font, FontStyle.Bold);
                     label.ForeColor = forecolorWhite;
 
@@ -180,6 +179,8 @@ namespace First
                     label.ForeColor = forecolor;
                     statusText.Text = "";
                 }
+                // A new Font is created on every hover; the one built before is disposed.
+                if (font != label.Font && font != label.Parent.Font) font.Dispose();
             }
         }
 
