@@ -183,10 +183,16 @@ namespace Tests
             byte[] digest = new SHA1Managed().ComputeHash(input);
             Assert.Equal(digest.Concat(digest.Reverse().Take(5)), new HashFunction(HashType.SHA1, "").HashThis(input));
 
+            Assert.Equal(new byte[] { 166 }, new HashFunction(HashType.User, "+5/0").HashThis(new byte[] { 1 }));
+
             byte[] md5 = new HashFunction(HashType.MD5, "").HashThis(new byte[40]);
-            Assert.Equal(40, md5.Length);
+            Assert.Equal(MD5.Create().ComputeHash(new byte[40]), md5.Take(16));
             Assert.Equal(md5.Take(16), md5.Skip(16).Take(16));
             Assert.Equal(md5.Take(16).Reverse().Take(8), md5.Skip(32));
+
+            object hashed;
+            new Anonymizator(HashType.SHA1, "").AnonMap("2001:db8::1", out hashed, AnonymizationType.Hash, null, AnonimizatorInput.IPv6);
+            Assert.NotEqual("2001:db8::1", System.Net.IPAddress.Parse((string)hashed).ToString());
         }
 
         [Fact]
@@ -201,6 +207,12 @@ namespace Tests
             MaskPorts ports = MaskPorts.Parse("XX---");
             Assert.Equal(12999, ports.Proceed(new byte[] { 0x30, 0x39 }, new byte[] { 0x03, 0xE7 }).ConvertToPortNumber());
             Assert.False(MaskPorts.Parse("XX").IsCorrect);
+            Assert.True(MaskIPv4Address.Parse("0xffff000b").IsCorrect);
+
+            MaskURI host = MaskURI.Parse("X.-.-");
+            Assert.Equal("X.-.-", host.ToString());
+            Assert.Equal("www.other.net", host.Proceed("www.example.com".ConvertStringToBytes(), "ftp.other.net".ConvertStringToBytes()).ConvertToString());
+            Assert.False(MaskURI.Parse("..").IsCorrect);
         }
 
         [Fact]
@@ -213,11 +225,71 @@ namespace Tests
                 rotator.Rotate(new[] { "GET / HTTP/1.1", "User-Agent: test/1.0", "Accept: text/html", "Host: a" }));
             Assert.Equal(new[] { "Accept: */*" }, rotator.Rotate(new[] { "Accept: text" }));
             Assert.False(Rotator.Import(XElement.Parse(@"<rotator><item name=""rotator-item"" rotate=""nothing"" /></rotator>")).IsCorrect);
+            Assert.True(Rotator.Import(XElement.Parse(@"<rotator><item name=""rotator-item"" rotate=""Accept:'#x"" /></rotator>")).IsCorrect);
 
             Assert.Equal("**=**", new AnonStringTransaction("REPLACE(*)").Run("id=42"));
             Assert.Equal("**=42", new AnonStringTransaction("REPLACE(1,2,*)").Run("id=42"));
             Assert.Equal("fixed", new AnonStringTransaction("'fixed'").Run("id=42"));
             Assert.Equal("id=42", new AnonStringTransaction("REPLACE(*").Run("id=42"));
+            Assert.Equal("**=42", new AnonStringTransaction("REPLACE(abc,*)").Run("id=42"));
+        }
+
+        [Fact]
+        public void DateAndValueRulesReplaceOnlyWhatTheyName()
+        {
+            var date = new AnonDateTransaction("(2014-01-01;2014-12-31):(2015-06-01)");
+            Assert.True(date.IsCorrect);
+            Assert.Contains("Jun 2015", date.Run("2014-05-05"));
+            Assert.Equal("2016-01-01", date.Run("2016-01-01"));
+
+            Assert.False(new AnonValueTransaction("RANDOM(5,1)").IsCorrect);
+            Assert.False(new AnonValueTransaction("RANDOM(1,Y,5)").IsCorrect);
+        }
+
+        [Fact]
+        public void EachTemplateKeepsItsOwnSettingsThroughExportAndImport()
+        {
+            var file = XElement.Parse(@"<templates>
+                <template name=""default"">
+                  <protocol name=""general"" anon=""static"" replace=""0x2A"" />
+                  <protocol name=""IPv4""><option name=""tos"" anon=""static"" replace=""0x10"" /><option name=""identification"" anon=""static"" replace=""0x1F"" />
+                    <option name=""flags"" anon=""static"" replace=""0x2"" /><option name=""fragment-offset"" anon=""static"" replace=""0x3"" /><option name=""content"" content-anon=""static"" replace=""0x5"" /></protocol>
+                  <protocol name=""UDP""><option name=""content"" content-anon=""static"" replace=""0x7"" /></protocol>
+                </template>
+                <template name=""dns"" local-ip=""192.168.1.10"" remote-ip=""8.8.8.8"" local-port=""53000"" remote-port=""53"">
+                  <protocol name=""UDP""><option name=""content"" content-anon=""hash"" /></protocol>
+                </template></templates>");
+            var templates = new TemplatesCollection();
+            templates.Import(file);
+            var exported = new TemplatesCollection();
+            exported.Import(templates.Export());
+            string text = exported.Export().ToString();
+
+            Assert.Contains(@"<protocol name=""general"" anon=""static"" replace=""0x2A"" />", text);
+            foreach (string option in new[] { @"""tos"" anon=""static"" replace=""0x10""", @"""identification"" anon=""static"" replace=""0x1F""",
+                @"""flags"" anon=""static"" replace=""0x2""", @"""fragment-offset"" anon=""static"" replace=""0x3""", @"""content"" content-anon=""static"" replace=""0x5""" })
+                Assert.Contains(@"<option name=" + option, text);
+            Assert.Equal(AnonContentType.Static, exported.Default.UDP.Content);
+            Assert.Equal(AnonContentType.Hash, exported.GetAdditionalTemplate("dns").UDP.Content);
+        }
+
+        [Fact]
+        public void AddressAndPortRulesKeepTheirMasks()
+        {
+            string output;
+            string anonymized = Anonymize(Template(@"<option name=""source-ip"" anon=""static"" replace=""10.9.9.9"" />",
+                @"<protocol name=""TCP""><option name=""local-port"" value-action=""1234"" mask=""XX---"" /></protocol>"), Run.TempDir(), out output);
+            Assert.Equal("10.9.9.9", PacMapRulesTests.Load(anonymized).Items.First().IPSource);
+            Assert.Contains("Source Port: 50234 (50234)", Details(anonymized, 1));
+        }
+
+        [Fact]
+        public void ResponseBodiesKeepTheirEmptyLines()
+        {
+            string output;
+            string anonymized = Anonymize(Template("", @"<protocol name=""HTTP""><command name=""requests"" /><command name=""response""><option name=""data"" anon=""static"" replace=""0x2A"" /></command></protocol>"),
+                Run.TempDir(), out output, PacMapRulesTests.SampleWith("\r\n\r\nhello", "\r\n\r\n\r\n\r\nh"));
+            Assert.EndsWith("\r\n\r\n*****", PacMapRulesTests.Load(anonymized).Items.ElementAt(2).Save().ConvertToString());
         }
     }
 }

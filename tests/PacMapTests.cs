@@ -65,6 +65,7 @@ namespace Tests
         {
             string output = Run.ProgramWithInput("PacMap.exe", Run.TempDir(), "3\n9\nq\n1\n", Run.Sample, "-a");
             Assert.Contains("Packet 3", output);
+            Assert.Contains("Ethernet II, Src: 4c:01:02:03:04:05, Dst: 00:11:22:33:44:55", output);
             Assert.Contains("Internet Protocol Version 4, Src: 93.184.216.34, Dst: 192.168.1.10", output);
             Assert.Contains("    Header checksum: 0x42c8 [correct]", output);
             Assert.Contains("        .1.. .... = Don't fragment: Set", output);

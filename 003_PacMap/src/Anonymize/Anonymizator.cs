@@ -7,6 +7,7 @@ namespace PacMap.Anonymize
   {
     private HashType hashType = AppSettings.HashingKind;
     private string hashUserOptions = AppSettings.HashingKindExtended;
+    private static readonly Random random = new Random();
 
     public Anonymizator()
     {}
@@ -53,15 +54,15 @@ namespace PacMap.Anonymize
         if (realInput == AnonimizatorInput.BYTE) size = 1;
         if (realInput == AnonimizatorInput.WORD) size = 2;
         if (realInput == AnonimizatorInput.DWORD || realInput == AnonimizatorInput.IPv4) size = 4;
+        if (realInput == AnonimizatorInput.IPv6) size = 16;
         if (realInput == AnonimizatorInput.Unspecified) 
         {
           var realSt = tag as int?; 
           size = (realSt==null)?0:realSt.GetValueOrDefault();
         }
                 
-        // The inner generator picks a seed in 0..254, so at most 255 different random sequences
-        // can occur.
-        Random r = new Random(new Random().Next(255));
+        // One generator serves every call, so fields mapped close together get their own values.
+        Random r = random;
         byte[] b = new byte[size];
         // Next(255) yields 0..254, so the byte 255 never appears.
         for (int i = 0; i <= size - 1; i++) b[i] = (byte)(r.Next(255));
@@ -71,6 +72,7 @@ namespace PacMap.Anonymize
         if (realInput == AnonimizatorInput.WORD) output = (int)(b[0] << 8 | b[1]);
         if (realInput == AnonimizatorInput.DWORD) output = (uint)(b[0] << 24 | b[1] << 16 | b[2] << 8 | b[3]);
         if (realInput == AnonimizatorInput.IPv4) output = b.ConvertIPv4ToString();
+        if (realInput == AnonimizatorInput.IPv6) output = b.ConvertIPv6ToString();
         if (realInput == AnonimizatorInput.Unspecified) output = b;
       }
       else if (type == AnonymizationType.Hash)
@@ -79,6 +81,7 @@ namespace PacMap.Anonymize
         if (realInput == AnonimizatorInput.BYTE) size = 1;
         if (realInput == AnonimizatorInput.WORD) size = 2;
         if (realInput == AnonimizatorInput.DWORD || realInput == AnonimizatorInput.IPv4) size = 4;
+        if (realInput == AnonimizatorInput.IPv6) size = 16;
         if (realInput == AnonimizatorInput.Unspecified)
         {
           var realSt = tag as int?;
@@ -123,6 +126,9 @@ namespace PacMap.Anonymize
           string s = (realStr == null) ? "0.0.0.0" : realStr;
           output = (hf.HashThis(s.ConvertIPv4ToArray())).ConvertIPv4ToString();           
         }
+        // IPv6 is hashed from its textual form, as IPv4 is.
+        if (realInput == AnonimizatorInput.IPv6)
+          output = hf.HashThis(System.Net.IPAddress.Parse((string)input).GetAddressBytes()).ConvertIPv6ToString();
       }
     }
   }

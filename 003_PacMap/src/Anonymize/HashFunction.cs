@@ -98,6 +98,8 @@ namespace PacMap.Anonymize
                         (operation != "/")&&
                         (operation != "%")) errors = true;
                 }
+                // A division or remainder by zero falls back like any other bad rule.
+                if (operations.Zip(nums, (operation, number) => (operation == "/" || operation == "%") && number == 0).Any(zero => zero)) errors = true;
             }
 
             if (!errors)
@@ -110,7 +112,6 @@ namespace PacMap.Anonymize
                     Operation plus = (int num) => { return (input + num); };
                     Operation minus = (int num) => { return (input - num); };
                     Operation mult = (int num) => { return (input * num); };
-                    // A "/0" or "%0" in the rule throws DivideByZeroException for every byte.
                     Operation divide = (int num) => { return (input / num); };
                     Operation rest = (int num) => { return (input % num); };
 
@@ -156,14 +157,13 @@ namespace PacMap.Anonymize
 
             HashAlgorithm HA = null;
 
-            // HMACMD5 constructed this way uses a random key, so MD5 output can differ between
-            // instances.
-            if (type == HashType.MD5) HA = new HMACMD5();
+            if (type == HashType.MD5) HA = MD5.Create();
             if (type == HashType.SHA1) HA = new SHA1Managed();
 
             HA.Initialize();
 
             Byte[] hash = HA.ComputeHash(input);
+            HA.Dispose();
             // The digest is tiled to cover the input. With 16-byte MD5 and 40 input bytes, that is
             // 2 full copies plus 8 more bytes.
             Int32 times = input.Length / hash.Length;

@@ -84,19 +84,19 @@ namespace PacMap.Packet
 
             // Bit 0 of the first address byte is the individual/group bit, and bit 1 the
             // local/global bit, in the IEEE MAC address format.
-            IGd = (direction[1] & 0x01) == 0x01;
-            LGd = ((direction[1] & 0x02) >> 1) == 0x01;
+            IGd = (direction[0] & 0x01) == 0x01;
+            LGd = ((direction[0] & 0x02) >> 1) == 0x01;
 
-            IGs = (direction[7] & 0x01) == 0x01;
-            LGs = ((direction[7] & 0x02) >> 1) == 0x01;
+            IGs = (direction[6] & 0x01) == 0x01;
+            LGs = ((direction[6] & 0x02) >> 1) == 0x01;
 
             // convert to string representation
             for (int iter = 0; iter <= 5; iter++)
             {
-                // Each byte is padded to two hex digits, so 0x0A becomes "0A". Indexes 0–5 become
-                // MACSource and 6–11 MACDestination, which swaps the Ethernet order.
-                string converterS = string.Format("{0:X}", direction[iter]);
-                string converterD = string.Format("{0:X}", direction[iter + 6]);
+                // Each byte is padded to two hex digits, so 0x0A becomes "0A". In Ethernet order
+                // indexes 0–5 are the destination and 6–11 the source.
+                string converterS = string.Format("{0:X}", direction[iter + 6]);
+                string converterD = string.Format("{0:X}", direction[iter]);
                 if (converterS.Length == 1) converterS = "0" + converterS;
                 if (converterD.Length == 1) converterD = "0" + converterD;
 

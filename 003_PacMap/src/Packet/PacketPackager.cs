@@ -439,6 +439,7 @@ namespace PacMap.Packet
             {
                 from.Dispose();
                 isCorrect = false;
+                innerState = AppStatus.Ready;
                 return ok;
             }
             header = fullHeader;
@@ -469,6 +470,7 @@ namespace PacMap.Packet
             {
                 from.Dispose();
                 isCorrect = false;
+                innerState = AppStatus.Ready;
                 return ok;
             }
             IList<Stream> packets = new List<Stream>();

@@ -49,7 +49,8 @@ namespace PacMap.Protocols
 				// The first token of the first line, split on '/' and space, gives "HTTP" for a
 				// response ("HTTP/1.1 200 OK") or the method for a request, and is matched against
 				// the upper-cased enum names.
-				finalString = strings[0].Split(new char[] {'/', ' '}, StringSplitOptions.RemoveEmptyEntries).ToList()[0];
+				// An empty first line gives no token and no command.
+				finalString = strings[0].Split(new char[] {'/', ' '}, StringSplitOptions.RemoveEmptyEntries).FirstOrDefault();
 			}
 			
 			foreach (CommandsEnum item in possibleCommands)
@@ -74,17 +75,22 @@ namespace PacMap.Protocols
 				
 				int i = 0;
 				
-				// Keeps the index of the last empty line, not the first, so an empty line inside
-				// the body moves the header end. With no empty line the index stays 0 and the
-				// header collection is empty.
+				// Keeps the index of the first empty line, so empty lines inside the body stay in
+				// the body. Without an empty line the header is not complete in this segment, and
+				// the segment is kept as it is.
 				foreach (string item in strings)
 				{
-					if (item == "")
+					if (item == "" && emptyLinePosition == 0)
 					{
 						emptyLinePosition = i;
 					}
 					
 					i++;
+				}
+				
+				if (emptyLinePosition == 0)
+				{
+					isCorrect = false;
 				}
 				
 				// IndexOf returns the first match, so a repeated header line is judged by its
@@ -442,7 +448,7 @@ namespace PacMap.Protocols
 			{
 				IDictionary<string, object> header2 = new Dictionary<string, object>();
 				
-				string propName1 = string.Format("Request Version: {0}", this.version);
+				string propName1 = string.Format("Response Version: {0}", this.version);
 				
 				header2[propName1] = null;
 				
@@ -454,7 +460,7 @@ namespace PacMap.Protocols
 				
 				if (responseMessageParts.Count() >= 2)
 				{
-					string propName3 = string.Format("Response Phrase: {0}", responseMessageParts[1]);
+					string propName3 = string.Format("Response Phrase: {0}", string.Join(" ", responseMessageParts.Skip(1)));
 					
 					header2[propName3] = null;
 				}
@@ -528,7 +534,7 @@ namespace PacMap.Protocols
 				
 				if (responseMessageParts.Count() >= 2)
 				{
-					Point m3index = new Point(m2index.Y + 1 + 1, m2index.Y + 1 + responseMessageParts[1].Length);
+					Point m3index = new Point(m2index.Y + 1 + 1, m2index.Y + 1 + string.Join(" ", responseMessageParts.Skip(1)).Length);
 					
 					informationIndexies2.Add(new KeyValuePair<Point, object>(m3index, null));
 				}

@@ -191,6 +191,7 @@ namespace PacMap.Protocols
             // Setting through SourceIP and DestinationIP files each address into localIP or
             // remoteIP according to packet.Direction.
             this.SourceIP = ipp;
+            this.Direction = packet.Direction;
 
             ip = new byte[4];
             m.Read(ip, 0, 4);
@@ -217,8 +218,10 @@ namespace PacMap.Protocols
             packet.IPDestination = DestinationIP;
             packet.ProtocolNo = ProtocolsInfo.GetProtocolNo(this.Protocol);
 
-            // payload data
+            // payload data; bytes past the total length, such as the padding of a short frame,
+            // are not part of it
             int rest = (int)(m.Length - m.Position);
+            if (tl >= ihl && tl - ihl < rest) rest = tl - ihl;
             var end = new byte[rest];
             int i2 = m.Read(end, 0, rest);
 
@@ -391,8 +394,6 @@ namespace PacMap.Protocols
 
 			Anonymizator a = new Anonymizator();
 
-            a.AnonMap(IP, out localIP_Anon, packet.AnonSettings.IPv4.Local, packet.AnonSettings.IPv4.Local_ReplaceWith, AnonimizatorInput.IPv4);
-            a.AnonMap(RemoteIP, out remoteIP_Anon, packet.AnonSettings.IPv4.Remote, packet.AnonSettings.IPv4.Remote_ReplaceWith, AnonimizatorInput.IPv4);
             a.AnonMap(SourceIP, out sourceIP_Anon, packet.AnonSettings.IPv4.Source, packet.AnonSettings.IPv4.Source_ReplaceWith, AnonimizatorInput.IPv4);
             a.AnonMap(DestinationIP, out destinationIP_Anon, packet.AnonSettings.IPv4.Destination, packet.AnonSettings.IPv4.Destination_ReplaceWith, AnonimizatorInput.IPv4);
             
@@ -414,6 +415,10 @@ namespace PacMap.Protocols
                     GeneralExt.ConvertIPv4ToArray(DestinationIP), GeneralExt.ConvertIPv4ToArray((string)destinationIP_Anon)));
             }
 
+            // Local and remote are mapped from the addresses the source and destination step left,
+            // so an address left as it is there does not undo that step.
+            a.AnonMap(IP, out localIP_Anon, packet.AnonSettings.IPv4.Local, packet.AnonSettings.IPv4.Local_ReplaceWith, AnonimizatorInput.IPv4);
+            a.AnonMap(RemoteIP, out remoteIP_Anon, packet.AnonSettings.IPv4.Remote, packet.AnonSettings.IPv4.Remote_ReplaceWith, AnonimizatorInput.IPv4);
             if (packet.AnonSettings.IPv4.Local != AnonType.HidePartialIP || packet.AnonSettings.IPv4.Remote != AnonType.HidePartialIP)
             {
                 IP = GeneralExt.ConvertIPv4ToString(packet.AnonSettings.IPv4.Local_Mask.Proceed(

@@ -21,13 +21,13 @@ namespace PacMap.Protocols
             byte[] b0101 = new byte[2];
             s.Read(b0101, 0, 2);
             // Keeps the low nibble of the first byte and the high nibble of the second, for
-            // example bytes 0x6A,0xB3 give 0x0AB0, still shifted left by four.
-            trafficClass = (b0101[0] << 8 | b0101[1])&((15 << 8) + 240);
+            // example bytes 0x6A,0xB3 give 0xAB.
+            trafficClass = ((b0101[0] << 8 | b0101[1])&((15 << 8) + 240)) >> 4;
             byte[] b = new byte[2];
             s.Read(b, 0, 2);
             // The flow label is 20 bits: the low nibble of byte 1 then bytes 2 and 3, for example
             // 0x3,0x12,0x34 give 0x31234.
-            flowLabel = (b0101[1] & 15) << 12 | b[0] << 8 | b[1];
+            flowLabel = (b0101[1] & 15) << 16 | b[0] << 8 | b[1];
             byte[] b1 = new byte[2];
             s.Read(b1, 0, 2);
             payloadLength = b1[0] << 8 | b1[1];

@@ -61,7 +61,7 @@ namespace PacMap.Protocols {
 			int __dataOffset = ((__chtmp_dataOffsetAndReserved & bitMask_dataOffset) >> 4);
 			dataOffset = __dataOffset;
 			const int bitMask_reserved = 14;
-			int __reservedBits = ((__chtmp_dataOffsetAndReserved & bitMask_reserved) >> 3);
+			int __reservedBits = ((__chtmp_dataOffsetAndReserved & bitMask_reserved) >> 1);
 			// When this is non-zero, parsing stops here. The flags, window, checksum, urgent
 			// pointer and options keep their defaults, and packet.Info and child are left unset.
 			if (__reservedBits != 0) return;
@@ -293,10 +293,10 @@ namespace PacMap.Protocols {
 			__sourcePortNew = packet.AnonSettings.TCP.Source.Run(SourcePort);
 			__destinationPortNew = packet.AnonSettings.TCP.Destination.Run(DestinationPort);
 			// Each mask combines the original port bytes with the mapped ones.
-			Port = GeneralExt.ConvertToPortNumber(packet.AnonSettings.TCP.Local_Mask.Proceed(GeneralExt.ConvertPortNumberToBytesArray(Port), GeneralExt.ConvertPortNumberToBytesArray(__localPortNew)));
-			RemotePort = GeneralExt.ConvertToPortNumber(packet.AnonSettings.TCP.Remote_Mask.Proceed(GeneralExt.ConvertPortNumberToBytesArray(RemotePort), GeneralExt.ConvertPortNumberToBytesArray(__remotePortNew)));
-			SourcePort = GeneralExt.ConvertToPortNumber(packet.AnonSettings.TCP.Source_Mask.Proceed(GeneralExt.ConvertPortNumberToBytesArray(SourcePort), GeneralExt.ConvertPortNumberToBytesArray(__sourcePortNew)));
-			DestinationPort = GeneralExt.ConvertToPortNumber(packet.AnonSettings.TCP.Destination_Mask.Proceed(GeneralExt.ConvertPortNumberToBytesArray(DestinationPort), GeneralExt.ConvertPortNumberToBytesArray(__destinationPortNew)));
+			__localPortNew = GeneralExt.ConvertToPortNumber(packet.AnonSettings.TCP.Local_Mask.Proceed(GeneralExt.ConvertPortNumberToBytesArray(Port), GeneralExt.ConvertPortNumberToBytesArray(__localPortNew)));
+			__remotePortNew = GeneralExt.ConvertToPortNumber(packet.AnonSettings.TCP.Remote_Mask.Proceed(GeneralExt.ConvertPortNumberToBytesArray(RemotePort), GeneralExt.ConvertPortNumberToBytesArray(__remotePortNew)));
+			__sourcePortNew = GeneralExt.ConvertToPortNumber(packet.AnonSettings.TCP.Source_Mask.Proceed(GeneralExt.ConvertPortNumberToBytesArray(SourcePort), GeneralExt.ConvertPortNumberToBytesArray(__sourcePortNew)));
+			__destinationPortNew = GeneralExt.ConvertToPortNumber(packet.AnonSettings.TCP.Destination_Mask.Proceed(GeneralExt.ConvertPortNumberToBytesArray(DestinationPort), GeneralExt.ConvertPortNumberToBytesArray(__destinationPortNew)));
 
 			_anonymizator.AnonMap(sequenceN, out __sequenceNewObj, packet.AnonSettings.TCP.SequenceNumber, packet.AnonSettings.TCP.SequenceNumber_ReplaceWith, AnonimizatorInput.DWORD);
 			_anonymizator.AnonMap(acknowledgmentN, out __acknowledgmentNewObj, packet.AnonSettings.TCP.AcknowledgmentNumber,
@@ -317,7 +317,7 @@ namespace PacMap.Protocols {
 			_anonymizator.AnonMap(hOptions, out __headerOptionsNewObj, packet.AnonSettings.TCP.HeaderOptions,
 				packet.AnonSettings.TCP.HeaderOptions_ReplaceWith, hOptions.Length);
 
-			// Ports are replaced only when a rule is set. The source/destination block runs
+			// Ports are replaced by their masked values only when a rule is set. The source/destination block runs
 			// afterwards and, through packet.Direction, overrides the same two fields.
 			if ((!packet.AnonSettings.TCP.Local.IsEmpty) || (!packet.AnonSettings.TCP.Remote.IsEmpty)) {
 				Port = __localPortNew;

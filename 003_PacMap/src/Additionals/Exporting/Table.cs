@@ -199,9 +199,8 @@ namespace PacMap.Additionals.Exporting
                 IList<string> list = data[i - 1] as IList<string>;
                 if (list != null)
                 {
-                    // Max throws on an empty list, so a column added with zero rows cannot be
-                    // measured here.
-                    int max = list.Max(item => item.Length);
+                    // A column with zero rows is as wide as its title.
+                    int max = list.Select(item => item.Length).DefaultIfEmpty(0).Max();
                     if (titles[i - 1].Length > max)
                         max = titles[i - 1].Length;
                     // Four extra characters make room for the separator and one space of padding
@@ -257,9 +256,12 @@ namespace PacMap.Additionals.Exporting
         /// <param name="rightedge">Символ правого края таблицы</param>
         private void PrintJustLine(TextWriter writer, string def, string leftedge, string middleedge, string rightedge)
         {
-            Console.ForegroundColor = lineColor;
-            // Borders always start at column 0 of the console, even when the writer is a file.
-            Console.CursorLeft = 0;
+            // On the console, borders start at column 0 in the line colour; a file is left alone.
+            if (writer == Console.Out)
+            {
+                Console.ForegroundColor = lineColor;
+                Console.CursorLeft = 0;
+            }
             for (int i = 0; i <= maxWidth - 1; i++)
             {
                 if (i == 0)
@@ -323,7 +325,8 @@ namespace PacMap.Additionals.Exporting
         /// <param name="isTitleHeader">Создается ли заголовок для колонок, т.е. вывод первой строчки в таблице</param>
         protected virtual void PrintOneLine(TextWriter writer, bool isPrinting, string defaultSeparator, IList<string> collection, bool isTitleHeader)
         {
-            Console.CursorLeft = 0;
+            if (!isPrinting)
+                Console.CursorLeft = 0;
             writer.Write(defaultSeparator);
             for (int i = 1; i < titles.Count + 1; i++)
             {                
@@ -463,7 +466,7 @@ namespace PacMap.Additionals.Exporting
                 this.data = new List<object>();
                 this.columns++;
                 // The first column fixes the row count. A later column of a different length is
-                // dropped without any notice, yet a width flag is still appended for it below.
+                // dropped without any notice, and gets no width flag.
                 this.rows = data.Count;
                 titles.Add(name);
                 this.data.Add(data);
@@ -476,6 +479,8 @@ namespace PacMap.Additionals.Exporting
                     titles.Add(name);
                     this.data.Add(data);
                 }
+                else
+                    return;
             }
             // Adding a column resets all widths to equal shares and keeps none of the fixed ones.
             RecountNewRatios();
@@ -510,10 +515,12 @@ namespace PacMap.Additionals.Exporting
             {
                 if (number > data.Count)
                     return;
-                // Titles, ratios and flags are left as they were, so their lists no longer line up
-                // with the data after a removal.
-                data.RemoveAt(number - 1); //для титлов не надо, там ширина лишь максимум
+                // Titles and flags go with the column, and the widths are shared anew.
+                data.RemoveAt(number - 1);
+                titles.RemoveAt(number - 1);
+                columnFixed.RemoveAt(number - 1);
                 columns--;
+                RecountNewRatios();
             }
         }
 

@@ -228,12 +228,11 @@ namespace PacMap.Anonymize.HTTPRotator
             // and is rejected.
             string[] split = phrase.Split(new char[] { ':', '#' }, StringSplitOptions.RemoveEmptyEntries);
             // Extra separators belong to the replacement. For "c:p#x:y" the split gives c,p,x,y;
-            // the join "c:p:x:y" is cut after 1+1+2 characters to give "x:y". Every '#' in the
-            // replacement comes back as ':'.
+            // the phrase is cut after 1+1+2 characters to give "x:y", with its separators as written.
             if (split.Count() > 3)
             {
                 // concat the rest as desired fourth member
-                string fourth = string.Join(":", split);
+                string fourth = phrase;
                 int indexof = split[0].Length + split[1].Length;
                 fourth = fourth.Substring(indexof + 2, fourth.Length - indexof- 2);
                 split = new List<string>() { split[0], split[1], fourth }.ToArray();
@@ -252,8 +251,9 @@ namespace PacMap.Anonymize.HTTPRotator
                 bool exactexpression = false;
 
                 // exactexpression simple detection
-                if (findpattern[0] == '"' && findpattern[findpattern.Length - 1] == '"' ||
-                    findpattern[0] == '\'' && findpattern[findpattern.Length - 1] == '\'' )
+                if (findpattern.Length > 1 &&
+                    (findpattern[0] == '"' && findpattern[findpattern.Length - 1] == '"' ||
+                    findpattern[0] == '\'' && findpattern[findpattern.Length - 1] == '\''))
                 {
                     exactexpression = true;
                     findpattern = findpattern.Substring(1, findpattern.Length - 2);

@@ -25,12 +25,10 @@ namespace PacMap.Anonymize.Templates
         private  Temp__HTTP http;
 
         /// <summary>
-        /// These are static and only ever hold the default enum value and zero. The "general"
-        /// protocol node is located in Import but never read, so every template reports the same
-        /// values.
+        /// Read by Import from the "general" protocol node and written back by Export.
         /// </summary>
-        private static AnonymizationType ___Anon__General = default(AnonymizationType);
-        private static byte ___Anon__General_ReplaceWith = default(byte);
+        private AnonymizationType ___Anon__General = default(AnonymizationType);
+        private byte ___Anon__General_ReplaceWith = default(byte);
         #endregion
 
         #region Common Constructor
@@ -244,6 +242,16 @@ namespace PacMap.Anonymize.Templates
             }
 
             // import anonymization settings for protocols
+            if (generalprot != null)
+            {
+                AnonContentType generalType;
+                string generalReplace = (string)generalprot.Attribute("replace");
+                if (((string)generalprot.Attribute("anon") ?? "").TryParse_AnonMappingValue(out generalType))
+                    ___Anon__General = generalType.ConvertToAnonymizationType();
+                else
+                    AppSettings.AddNewError("General AnonMapping has bad value");
+                if (generalReplace != null) Temp__TCP.TryParseByte(generalReplace, out ___Anon__General_ReplaceWith);
+            }
             if (ipv4prot != null) IPv4.Import(ipv4prot);
             if (tcpprot != null) TCP.Import(tcpprot);
             if (udpprot != null) UDP.Import(udpprot);

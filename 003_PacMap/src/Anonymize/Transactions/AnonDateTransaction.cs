@@ -8,6 +8,7 @@ namespace PacMap.Anonymize.Transactions {
         private ReplacingContent content = ReplacingContent.Unspecified;
         private DateSpan filter = DateSpan.Empty;
         private DateSpan span = DateSpan.Empty;
+        private static readonly Random random = new Random();
 
         public AnonDateTransaction() {
         }
@@ -21,7 +22,7 @@ namespace PacMap.Anonymize.Transactions {
             /* Possible patterns:
              * (<date>)
              * (<date>;<date>)
-             * (<date>;<date>):<date>
+             * (<date>;<date>):(<date>)
              * (<date>;<date>):(<date>;<date>)
              */
             if (phrase == "none") {
@@ -87,7 +88,7 @@ namespace PacMap.Anonymize.Transactions {
                         DateTime a, b, c;
                         bool firstPartOk = DateTime.TryParse(parts[0], out a);
                         bool secondPartOk = DateTime.TryParse(parts[1], out b);
-                        bool thirdPartOk = DateTime.TryParse(items[1], out c);
+                        bool thirdPartOk = DateTime.TryParse(items[1].Substring(1, items[1].Length - 2), out c);
 
                         if (firstPartOk) {
                             if (secondPartOk) {
@@ -197,7 +198,8 @@ namespace PacMap.Anonymize.Transactions {
                 return input;
             }
 
-            string res = "";
+            // A date outside the filter interval keeps its value.
+            string res = input;
             DateTime initial;
             // Values that are not dates are returned as they are.
             if (!DateTime.TryParse(input, out initial)) {
@@ -225,8 +227,9 @@ namespace PacMap.Anonymize.Transactions {
                             res = Converge(span.X);
                             break;
                         case ReplacingContent.DateSpan:
-                            // A new Random is created for every replaced value.
-                            Random rnd = new Random();
+                            // One generator serves every replaced value, so values drawn close
+                            // together differ.
+                            Random rnd = random;
                             DateTime max = span.Y;
                             // 100,000,000 ticks are 10 seconds, so the random date falls on a
                             // 10-second step from X. A one-day span gives 864,000,000,000 /

@@ -310,10 +310,9 @@ namespace PacMap.Anonymize.Transactions
                             #endregion
                         }
 
-                        // groups[1].Length must equal 3 here, yet only its first character is
-                        // used. "REPLACE(abc,*)" therefore does not match this branch. The
+                        // groups[1] is the one fixed character, as in "REPLACE(abc,*)". The
                         // characters of the set are replaced by that fixed character.
-                        if (groups.Count() == 2 && IsAbc123Command(groups[0]) && groups[1].Length == 3)
+                        if (groups.Count() == 2 && IsAbc123Command(groups[0]) && groups[1].Length == 1)
                         {
                             #region REPLACE(ABC,c) or REPLACE(abc123,c)
 

@@ -16,6 +16,7 @@ namespace PacMap.Anonymize.Transactions
         private AnonValueType valueType = AnonValueType.None;
         private int minValue = 0;
         private int maxValue = 65535;
+        private static readonly Random random = new Random();
 
         public AnonValueTransaction() 
         : base()
@@ -102,23 +103,23 @@ namespace PacMap.Anonymize.Transactions
                                         spanIsCorrect = true;
                                         isGlobal = true;
                                         assignmentIsValid = true;
-                                        Random r = new Random();
-                                        // The upper bound of Next is exclusive, so for 10,X,20 the
-                                        // value falls in 10..19, and for equal bounds it is always
-                                        // the lower one.
-                                        operatingValue = (int)(leftSubParameter + r.Next(rightSubParameter - leftSubParameter));
+                                        Random r = random;
+                                        // Both bounds can be drawn, so for 10,X,20 the value falls
+                                        // in 10..20, and for equal bounds it is that value.
+                                        operatingValue = (int)(leftSubParameter + r.Next(rightSubParameter - leftSubParameter + 1));
                                     }
                                     else lastError = "Random Anonmappings - right value must be greater or equal left value of span";
                                 }
+                                else lastError = "Random Anonmappings - X expected as the middle value";
                             }
                             else lastError = "Random Anonmappings - too many parameters";
                         }
                     }
                 }
 
-                // This path is also reached after a RANDOM error, so text that cannot be parsed
-                // ends up as a valid static 0, and lastError is not reset.
-                if (!spanIsCorrect) //span not assigned (previous if was not satisfied)
+                // A RANDOM error leaves the rule not correct; other text that cannot be parsed
+                // ends up as a valid static 0.
+                if (!spanIsCorrect && lastError == null) //span not assigned (previous if was not satisfied)
                 {
                     int.TryParse(operableString, out conversionResult);
                     span = new Point(conversionResult, 0);  //y part will be unused due to radnom-not-operation (static value used in script)
@@ -183,10 +184,10 @@ namespace PacMap.Anonymize.Transactions
                 if (isGlobal) dynamicValue = operatingValue;
                 else
                 {
-                    Random r = new Random();
-                    // A new Random is made on each call, and calls made close together can share a
-                    // time-based seed and give the same value.
-                    dynamicValue = span.X + r.Next(span.Y - span.X);
+                    Random r = random;
+                    // One generator serves every call, so calls made close together differ; both
+                    // bounds can be drawn.
+                    dynamicValue = span.X + r.Next(span.Y - span.X + 1);
                 }
 
                 if (valueType == AnonValueType.None) estimated = dynamicValue;

@@ -267,9 +267,9 @@ namespace PacMap.General.Masks
                 }
             }
 
-            // This check runs after the hex check, so an input that starts with "0x" and ends with
-            // "b" is read as binary.
-            if (input.Length > 1)
+            // This check runs only when the hex check found nothing, so a hex mask ending in the
+            // digit "b" stays hex.
+            if (!foundBinhex && input.Length > 1)
             {
                 string lastchar = input.Substring(input.Length - 1, 1);
                 if (lastchar == "b")

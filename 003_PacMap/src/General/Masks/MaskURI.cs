@@ -109,11 +109,11 @@ namespace PacMap.General.Masks
 			
 			if (input.Length >= 1 && !isCorrect)
 			{
-				string[] inputArray = input.Split(new char[] {'.'}, StringSplitOptions.RemoveEmptyEntries);
+				// The labels are stored from the top-level one down, as Proceed and ToString read them.
+				string[] inputArray = input.Split(new char[] {'.'}, StringSplitOptions.RemoveEmptyEntries).Reverse().ToArray();
 				
-				// All() is true for an empty array, so an input of only dots yields an empty mask
-				// that still counts as correct.
-				if (inputArray.All(item => item == "X" || item == "-"))
+				// An input of only dots holds no label and is not a mask.
+				if (inputArray.Length > 0 && inputArray.All(item => item == "X" || item == "-"))
 				{
 					localMask = new List<bool>();
 					

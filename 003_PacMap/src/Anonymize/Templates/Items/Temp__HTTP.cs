@@ -734,15 +734,17 @@ namespace PacMap.Anonymize.Templates.Items
                             // static on single value
                             ___Anon__HTTP__IfHasDataWhatAnonymizationIsSupported = anonT;
                             byte reply;
+                            bool parsed;
                             // The "0x" prefix is matched case-insensitively, so "0Xff" and "0xFF"
                             // both take the hex path. Text without the prefix is read as decimal,
                             // so "10" gives 10 while "0x10" gives 16.
                             if (reReplace.StartsWith("0x", StringComparison.OrdinalIgnoreCase))
-                                byte.TryParse(reReplace.Substring(2), NumberStyles.HexNumber, CultureInfo.InvariantCulture, out reply);
+                                parsed = byte.TryParse(reReplace.Substring(2), NumberStyles.HexNumber, CultureInfo.InvariantCulture, out reply);
                             else
-                                byte.TryParse(reReplace, out reply); // if parse fails, reply is still zero so no need for tryparse result
+                                parsed = byte.TryParse(reReplace, out reply);
                             // Both parse branches leave reply at zero when the text does not
-                            // parse, so a bad replace value is stored as 0 with no error reported.
+                            // parse, so a bad replace value is stored as 0 and reported.
+                            if (!parsed) AppSettings.AddNewError("HTTP Protocol Replace Tag has bad value");
                             // Export writes the value back as "0x" plus uppercase hex, for example
                             // 255 becomes "0xFF", which the hex branch here reads back as 255.
                             ___Anon__HTTP__IfHasDataWhatAnonymizationIsSupported_ReplaceWith = reply;

@@ -10,9 +10,8 @@ using PacMap.General.Masks;
 namespace PacMap.Anonymize.Templates.Items
 {
     /// <summary>
-    /// Template section for IPv4. Every setting is a static field, so all instances share one set
-    /// of values, and an Import on any instance changes what every other instance reads and
-    /// exports.
+    /// Template section for IPv4. Each template keeps its own settings, changed by Import and
+    /// written by Export.
     /// </summary>
     public class Temp__IPv4 : Temp__base
     {
@@ -22,61 +21,60 @@ namespace PacMap.Anonymize.Templates.Items
         /// The defaults below apply until an Import replaces them. Local and remote addresses start
         /// as Hash, and every other field starts as None.
         /// </summary>
-        private static AnonymizationType ___Anon__IPv4__General = AnonymizationType.None;
-        private static byte ___Anon__IPv4__General_ReplaceWith = 0x00;
+        private AnonymizationType ___Anon__IPv4__General = AnonymizationType.None;
+        private byte ___Anon__IPv4__General_ReplaceWith = 0x00;
 
-        private static AnonymizationType ___Anon__IPv4__Local = AnonymizationType.Hash;
-        private static AnonymizationType ___Anon__IPv4__Remote = AnonymizationType.Hash;
+        private AnonymizationType ___Anon__IPv4__Local = AnonymizationType.Hash;
+        private AnonymizationType ___Anon__IPv4__Remote = AnonymizationType.Hash;
 
-        private static AnonymizationType ___Anon__IPv4__Source = AnonymizationType.None;
-        private static AnonymizationType ___Anon__IPv4__Destination = AnonymizationType.None;
+        private AnonymizationType ___Anon__IPv4__Source = AnonymizationType.None;
+        private AnonymizationType ___Anon__IPv4__Destination = AnonymizationType.None;
 
-        private static MaskIPv4Address ___Anon__IPv4__Local_Mask = new MaskIPv4Address();
-        private static MaskIPv4Address ___Anon__IPv4__Remote_Mask = new MaskIPv4Address();
+        private MaskIPv4Address ___Anon__IPv4__Local_Mask = new MaskIPv4Address();
+        private MaskIPv4Address ___Anon__IPv4__Remote_Mask = new MaskIPv4Address();
 
-        private static MaskIPv4Address ___Anon__IPv4__Source_Mask = new MaskIPv4Address();
-        private static MaskIPv4Address ___Anon__IPv4__Destination_Mask = new MaskIPv4Address();
+        private MaskIPv4Address ___Anon__IPv4__Source_Mask = new MaskIPv4Address();
+        private MaskIPv4Address ___Anon__IPv4__Destination_Mask = new MaskIPv4Address();
 
-        private static AnonymizationType ___Anon__IPv4__Tos = AnonymizationType.None;
-        private static AnonymizationType ___Anon__IPv4__Identification = AnonymizationType.None;
-        private static AnonymizationType ___Anon__IPv4__Flags = AnonymizationType.None;
-        private static AnonymizationType ___Anon__IPv4__Fragment = AnonymizationType.None;
+        private AnonymizationType ___Anon__IPv4__Tos = AnonymizationType.None;
+        private AnonymizationType ___Anon__IPv4__Identification = AnonymizationType.None;
+        private AnonymizationType ___Anon__IPv4__Flags = AnonymizationType.None;
+        private AnonymizationType ___Anon__IPv4__Fragment = AnonymizationType.None;
 
         /// <summary>
         /// The TTL setting is an action on a value rather than an AnonymizationType. It is the only
         /// entry here without a replace value.
         /// </summary>
-        private static AnonValueTransaction ___Anon__IPv4__Ttl = new AnonValueTransaction();
-        private static AnonContentType ___Anon__IPv4__Content = AnonContentType.Standard;
+        private AnonValueTransaction ___Anon__IPv4__Ttl = new AnonValueTransaction();
+        private AnonContentType ___Anon__IPv4__Content = AnonContentType.Standard;
 
         /// <summary>
         /// Replacement addresses are kept as text. They are written back verbatim on export and are
         /// not parsed in this class.
         /// </summary>
-        private static String ___Anon__IPv4__Local_ReplaceWith = "0.0.0.0";
-        private static String ___Anon__IPv4__Remote_ReplaceWith = "0.0.0.0";
+        private String ___Anon__IPv4__Local_ReplaceWith = "0.0.0.0";
+        private String ___Anon__IPv4__Remote_ReplaceWith = "0.0.0.0";
 
-        private static String ___Anon__IPv4__Source_ReplaceWith = "0.0.0.0";
-        private static String ___Anon__IPv4__Destination_ReplaceWith = "0.0.0.0";
+        private String ___Anon__IPv4__Source_ReplaceWith = "0.0.0.0";
+        private String ___Anon__IPv4__Destination_ReplaceWith = "0.0.0.0";
 
-        private static byte ___Anon__IPv4__Tos_ReplaceWith = 0x00;
+        private byte ___Anon__IPv4__Tos_ReplaceWith = 0x00;
         /// <summary>
         /// Identification is stored as an int, unlike the other header replacements, which are
         /// bytes.
         /// </summary>
-        private static int ___Anon__IPv4__Identification_ReplaceWith = 0x00;
-        private static byte ___Anon__IPv4__Flags_ReplaceWith = 0x00;
-        private static byte ___Anon__IPv4__Fragment_ReplaceWith = 0x00;
+        private int ___Anon__IPv4__Identification_ReplaceWith = 0x00;
+        private byte ___Anon__IPv4__Flags_ReplaceWith = 0x00;
+        private byte ___Anon__IPv4__Fragment_ReplaceWith = 0x00;
 
-        private static byte ___Anon__IPv4__Content_ReplaceWith = 0x00;
+        private byte ___Anon__IPv4__Content_ReplaceWith = 0x00;
         #endregion
 
         #region **************** Constructor *********************
 
         /// <summary>
-        /// The constructor resets the bounds of the shared TTL transaction to 0..255, the range of
-        /// the one-byte IPv4 TTL field. Because the field is static, each new instance applies
-        /// these bounds again to whatever transaction is currently held.
+        /// The constructor sets the bounds of the TTL transaction to 0..255, the range of the
+        /// one-byte IPv4 TTL field.
         /// </summary>
         public Temp__IPv4(Template owner)
             : base(owner)
@@ -475,9 +473,9 @@ namespace PacMap.Anonymize.Templates.Items
                                 {
                                     ___Anon__IPv4__Tos = anonType;
                                     // The TryParse result is ignored. Text that does not parse as
-                                    // a decimal byte leaves value at 0, and 0 is stored while the
-                                    // type still becomes Static.
-                                    Byte.TryParse(replaceWith, out value);
+                                    // a byte, decimal or 0x hexadecimal as Export writes it, leaves
+                                    // value at 0, and 0 is stored while the type still becomes Static.
+                                    Temp__TCP.TryParseByte(replaceWith, out value);
                                     ___Anon__IPv4__Tos_ReplaceWith = value;
                                 }
                                 else
@@ -514,7 +512,7 @@ namespace PacMap.Anonymize.Templates.Items
                                     ___Anon__IPv4__Identification = anonType;
                                     // The same applies here with an int. Text that does not parse
                                     // stores 0.
-                                    int.TryParse(replaceWith, out value);
+                                    Temp__TCP.TryParseInt(replaceWith, out value);
                                     ___Anon__IPv4__Identification_ReplaceWith = value;
                                 }
                                 else
@@ -551,7 +549,7 @@ namespace PacMap.Anonymize.Templates.Items
                                     ___Anon__IPv4__Flags = anonType;
                                     // The parse result is not checked, so text that does not parse
                                     // stores 0.
-                                    Byte.TryParse(replaceWith, out value);
+                                    Temp__TCP.TryParseByte(replaceWith, out value);
                                     ___Anon__IPv4__Flags_ReplaceWith = value;
                                 }
                                 else
@@ -588,7 +586,7 @@ namespace PacMap.Anonymize.Templates.Items
                                     ___Anon__IPv4__Fragment = anonType;
                                     // The parse result is not checked, so text that does not parse
                                     // stores 0.
-                                    Byte.TryParse(replaceWith, out value);
+                                    Temp__TCP.TryParseByte(replaceWith, out value);
                                     ___Anon__IPv4__Fragment_ReplaceWith = value;
                                 }
                                 else
@@ -610,6 +608,9 @@ namespace PacMap.Anonymize.Templates.Items
                 AnonValueTransaction trans;
                 value = (string)_ttl.Attribute("value-action");
                 trans = new AnonValueTransaction(value);
+                // The new transaction keeps the 0..255 range of the TTL field.
+                trans.MaxValue = 0xFF;
+                trans.MinValue = 0x0;
                 if (trans.IsCorrect)
                 { ___Anon__IPv4__Ttl = trans; }
                 else
@@ -643,7 +644,7 @@ namespace PacMap.Anonymize.Templates.Items
                                         ___Anon__IPv4__Content = type;
                                         // The parse result is not checked, so text that does not
                                         // parse stores 0.
-                                        Byte.TryParse(replaceWith, out value);
+                                        Temp__TCP.TryParseByte(replaceWith, out value);
                                         ___Anon__IPv4__Content_ReplaceWith = value;
                                     }
                                     else

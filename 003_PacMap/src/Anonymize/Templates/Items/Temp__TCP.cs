@@ -13,9 +13,7 @@ namespace PacMap.Anonymize.Templates.Items
 	using PacMap.Anonymize.Transactions;
 
 	/// <summary>
-	/// All settings are held in static fields, so every Temp__TCP instance reads and writes the
-	/// same TCP rules, whichever template owns it. Importing through one instance changes what all
-	/// the others export.
+	/// Holds the TCP rules of the template that owns it, changed by Import and written by Export.
 	/// </summary>
 	public class Temp__TCP : Temp__base
 	{
@@ -27,64 +25,64 @@ namespace PacMap.Anonymize.Templates.Items
 
 		//*****************************************************************
 
-		public AnonymizationType General { get { return Temp__TCP.___Anon__TCP__General; } } // by default is None
-		public byte General_ReplaceWith { get { return Temp__TCP.___Anon__TCP__General_ReplaceWith; } } // by default is 0
-		public AnonValueTransaction Local { get { return Temp__TCP.___Anon__TCP__Local; } }
-		public MaskPorts Local_Mask { get { return Temp__TCP.___Anon__TCP__Local_Mask; } }
-		public AnonValueTransaction Remote { get { return Temp__TCP.___Anon__TCP__Remote; } }
-		public MaskPorts Remote_Mask { get { return Temp__TCP.___Anon__TCP__Remote_Mask; } }
-		public AnonValueTransaction Source { get { return Temp__TCP.___Anon__TCP__Source; } }
-		public MaskPorts Source_Mask { get { return Temp__TCP.___Anon__TCP__Source_Mask; } }
-		public AnonValueTransaction Destination { get { return Temp__TCP.___Anon__TCP__Destination; } }
-		public MaskPorts Destination_Mask { get { return Temp__TCP.___Anon__TCP__Destination_Mask; } }
+		public AnonymizationType General { get { return this.___Anon__TCP__General; } } // by default is None
+		public byte General_ReplaceWith { get { return this.___Anon__TCP__General_ReplaceWith; } } // by default is 0
+		public AnonValueTransaction Local { get { return this.___Anon__TCP__Local; } }
+		public MaskPorts Local_Mask { get { return this.___Anon__TCP__Local_Mask; } }
+		public AnonValueTransaction Remote { get { return this.___Anon__TCP__Remote; } }
+		public MaskPorts Remote_Mask { get { return this.___Anon__TCP__Remote_Mask; } }
+		public AnonValueTransaction Source { get { return this.___Anon__TCP__Source; } }
+		public MaskPorts Source_Mask { get { return this.___Anon__TCP__Source_Mask; } }
+		public AnonValueTransaction Destination { get { return this.___Anon__TCP__Destination; } }
+		public MaskPorts Destination_Mask { get { return this.___Anon__TCP__Destination_Mask; } }
 
-		public AnonymizationType SequenceNumber { get { return Temp__TCP.___Anon__TCP__SequenceNumber; } }		// by default is None
-		public uint SequenceNumber_ReplaceWith { get { return Temp__TCP.___Anon__TCP__SequenceNumber_ReplaceWith; } } // by default is 0
-		public AnonymizationType AcknowledgmentNumber { get { return Temp__TCP.___Anon__TCP__AcknowledgmentNumber; } }
-		public uint AcknowledgmentNumber_ReplaceWith { get { return Temp__TCP.___Anon__TCP__AcknowledgmentNumber_ReplaceWith; } }
-		public AnonymizationType Flags { get { return Temp__TCP.___Anon__TCP__Flags; } }
-		public int Flags_ReplaceWith { get { return Temp__TCP.___Anon__TCP__Flags_ReplaceWith; } }
-		public AnonymizationType WindowSize { get { return Temp__TCP.___Anon__TCP__WindowSize; } }
-		public int WindowSize_ReplaceWith { get { return Temp__TCP.___Anon__TCP__WindowSize_ReplaceWith; } }
-		public AnonymizationType UrgentPointer { get { return Temp__TCP.___Anon__TCP__UrgentPointer; } }
-		public int UrgentPointer_ReplaceWith { get { return Temp__TCP.___Anon__TCP__UrgentPointer_ReplaceWith; } }
-		public AnonymizationType HeaderOptions { get { return Temp__TCP.___Anon__TCP__HeaderOptions; } }
-		public byte HeaderOptions_ReplaceWith { get { return Temp__TCP.___Anon__TCP__HeaderOptions_ReplaceWith; } }
+		public AnonymizationType SequenceNumber { get { return this.___Anon__TCP__SequenceNumber; } }		// by default is None
+		public uint SequenceNumber_ReplaceWith { get { return this.___Anon__TCP__SequenceNumber_ReplaceWith; } } // by default is 0
+		public AnonymizationType AcknowledgmentNumber { get { return this.___Anon__TCP__AcknowledgmentNumber; } }
+		public uint AcknowledgmentNumber_ReplaceWith { get { return this.___Anon__TCP__AcknowledgmentNumber_ReplaceWith; } }
+		public AnonymizationType Flags { get { return this.___Anon__TCP__Flags; } }
+		public int Flags_ReplaceWith { get { return this.___Anon__TCP__Flags_ReplaceWith; } }
+		public AnonymizationType WindowSize { get { return this.___Anon__TCP__WindowSize; } }
+		public int WindowSize_ReplaceWith { get { return this.___Anon__TCP__WindowSize_ReplaceWith; } }
+		public AnonymizationType UrgentPointer { get { return this.___Anon__TCP__UrgentPointer; } }
+		public int UrgentPointer_ReplaceWith { get { return this.___Anon__TCP__UrgentPointer_ReplaceWith; } }
+		public AnonymizationType HeaderOptions { get { return this.___Anon__TCP__HeaderOptions; } }
+		public byte HeaderOptions_ReplaceWith { get { return this.___Anon__TCP__HeaderOptions_ReplaceWith; } }
 
-		public AnonContentType Content { get { return Temp__TCP.___Anon__TCP__Content; } } // by default is Standard
-		public byte Content_ReplaceWith { get { return Temp__TCP.___Anon__TCP__Content_ReplaceWith; } } // by default is 0
-
-		//*****************************************************************
-
-		private static AnonymizationType			___Anon__TCP__General						=	AnonymizationType.None;
-		private static byte							___Anon__TCP__General_ReplaceWith			=	0;
-		private static AnonValueTransaction			___Anon__TCP__Local							=	new AnonValueTransaction();
-		private static AnonValueTransaction			___Anon__TCP__Remote						=	new AnonValueTransaction();
-		private static AnonValueTransaction			___Anon__TCP__Source						=	new AnonValueTransaction();
-		private static AnonValueTransaction			___Anon__TCP__Destination					=	new AnonValueTransaction();
-		private static MaskPorts						___Anon__TCP__Local_Mask					=	new MaskPorts();
-		private static MaskPorts						___Anon__TCP__Remote_Mask					=	new MaskPorts();
-		private static MaskPorts						___Anon__TCP__Source_Mask					=	new MaskPorts();
-		private static MaskPorts						___Anon__TCP__Destination_Mask				=	new MaskPorts();
-		private static AnonymizationType			___Anon__TCP__SequenceNumber				=	AnonymizationType.None;
-		private static AnonymizationType			___Anon__TCP__AcknowledgmentNumber			=	AnonymizationType.None;
-		private static AnonymizationType			___Anon__TCP__Flags							=	AnonymizationType.None;
-		private static AnonymizationType			___Anon__TCP__WindowSize					=	AnonymizationType.None;
-		private static AnonymizationType			___Anon__TCP__UrgentPointer					=	AnonymizationType.None;
-		private static AnonymizationType			___Anon__TCP__HeaderOptions					=	AnonymizationType.None;
-		private static AnonContentType				___Anon__TCP__Content						=	AnonContentType.Standard;
-
-		private static uint							___Anon__TCP__SequenceNumber_ReplaceWith	=	0;
-		private static uint							___Anon__TCP__AcknowledgmentNumber_ReplaceWith					=	0;
-		private static int							___Anon__TCP__Flags_ReplaceWith						=	0;
-		private static int							___Anon__TCP__WindowSize_ReplaceWith				=	0;
-		private static int							___Anon__TCP__UrgentPointer_ReplaceWith				=	0;
-		private static byte							___Anon__TCP__HeaderOptions_ReplaceWith				=	0;
-		private static byte							___Anon__TCP__Content_ReplaceWith			=	0;
+		public AnonContentType Content { get { return this.___Anon__TCP__Content; } } // by default is Standard
+		public byte Content_ReplaceWith { get { return this.___Anon__TCP__Content_ReplaceWith; } } // by default is 0
 
 		//*****************************************************************
 
-		private static bool TryParseUInt(string text, out uint value)
+		private AnonymizationType			___Anon__TCP__General						=	AnonymizationType.None;
+		private byte							___Anon__TCP__General_ReplaceWith			=	0;
+		private AnonValueTransaction			___Anon__TCP__Local							=	new AnonValueTransaction();
+		private AnonValueTransaction			___Anon__TCP__Remote						=	new AnonValueTransaction();
+		private AnonValueTransaction			___Anon__TCP__Source						=	new AnonValueTransaction();
+		private AnonValueTransaction			___Anon__TCP__Destination					=	new AnonValueTransaction();
+		private MaskPorts						___Anon__TCP__Local_Mask					=	new MaskPorts();
+		private MaskPorts						___Anon__TCP__Remote_Mask					=	new MaskPorts();
+		private MaskPorts						___Anon__TCP__Source_Mask					=	new MaskPorts();
+		private MaskPorts						___Anon__TCP__Destination_Mask				=	new MaskPorts();
+		private AnonymizationType			___Anon__TCP__SequenceNumber				=	AnonymizationType.None;
+		private AnonymizationType			___Anon__TCP__AcknowledgmentNumber			=	AnonymizationType.None;
+		private AnonymizationType			___Anon__TCP__Flags							=	AnonymizationType.None;
+		private AnonymizationType			___Anon__TCP__WindowSize					=	AnonymizationType.None;
+		private AnonymizationType			___Anon__TCP__UrgentPointer					=	AnonymizationType.None;
+		private AnonymizationType			___Anon__TCP__HeaderOptions					=	AnonymizationType.None;
+		private AnonContentType				___Anon__TCP__Content						=	AnonContentType.Standard;
+
+		private uint							___Anon__TCP__SequenceNumber_ReplaceWith	=	0;
+		private uint							___Anon__TCP__AcknowledgmentNumber_ReplaceWith					=	0;
+		private int							___Anon__TCP__Flags_ReplaceWith						=	0;
+		private int							___Anon__TCP__WindowSize_ReplaceWith				=	0;
+		private int							___Anon__TCP__UrgentPointer_ReplaceWith				=	0;
+		private byte							___Anon__TCP__HeaderOptions_ReplaceWith				=	0;
+		private byte							___Anon__TCP__Content_ReplaceWith			=	0;
+
+		//*****************************************************************
+
+		internal static bool TryParseUInt(string text, out uint value)
 		{
 			// A "0x" or "0X" prefix selects hex parsing in the invariant culture. Without the
 			// prefix the text is read as decimal in the current culture. For example, "0x1F" and
@@ -100,7 +98,7 @@ namespace PacMap.Anonymize.Templates.Items
 		/// For example, "0xFFFFFFFF" gives -1, so a value exported from a negative int reads back
 		/// unchanged.
 		/// </summary>
-		private static bool TryParseInt(string text, out int value)
+		internal static bool TryParseInt(string text, out int value)
 		{
 			if (text.StartsWith("0x", StringComparison.OrdinalIgnoreCase))
 				return int.TryParse(text.Substring(2), NumberStyles.HexNumber, CultureInfo.InvariantCulture, out value);
@@ -110,7 +108,7 @@ namespace PacMap.Anonymize.Templates.Items
 		/// <summary>
 		/// Only values from 0 to 255 fit. "0x100" or "256" returns false and sets value to 0.
 		/// </summary>
-		private static bool TryParseByte(string text, out byte value)
+		internal static bool TryParseByte(string text, out byte value)
 		{
 			if (text.StartsWith("0x", StringComparison.OrdinalIgnoreCase))
 				return byte.TryParse(text.Substring(2), NumberStyles.HexNumber, CultureInfo.InvariantCulture, out value);
@@ -350,10 +348,10 @@ namespace PacMap.Anonymize.Templates.Items
 							if (replace != null)
 							{
 								___Anon__TCP__SequenceNumber = tmp;
-								// The parse result is not used. If the replace text does not
-								// parse, the replacement becomes 0 while the type is still set to
-								// Static.
-								TryParseUInt(replace, out ___Anon__TCP__SequenceNumber_ReplaceWith);
+								// If the replace text does not parse, the replacement becomes 0
+								// and the fault is reported.
+								if (!TryParseUInt(replace, out ___Anon__TCP__SequenceNumber_ReplaceWith))
+									AppSettings.AddNewError("TCP Sequence Number Replace Tag has bad value");
 							}
 							else
 								AppSettings.AddNewError("TCP Sequence Number Replace Tag is missing");
@@ -385,7 +383,8 @@ namespace PacMap.Anonymize.Templates.Items
 							if (replace != null)
 							{
 								___Anon__TCP__AcknowledgmentNumber = tmp;
-								TryParseUInt(replace, out ___Anon__TCP__AcknowledgmentNumber_ReplaceWith);
+								if (!TryParseUInt(replace, out ___Anon__TCP__AcknowledgmentNumber_ReplaceWith))
+									AppSettings.AddNewError("TCP Acknowledgment Number Replace Tag has bad value");
 							}
 							else
 								AppSettings.AddNewError("TCP Acknowledgment Number Replace Tag is missing");
@@ -417,7 +416,8 @@ namespace PacMap.Anonymize.Templates.Items
 							if (replace != null)
 							{
 								___Anon__TCP__Flags = tmp;
-								TryParseInt(replace, out ___Anon__TCP__Flags_ReplaceWith);
+								if (!TryParseInt(replace, out ___Anon__TCP__Flags_ReplaceWith))
+									AppSettings.AddNewError("TCP Flags Replace Tag has bad value");
 							}
 							else
 								AppSettings.AddNewError("TCP Flags Replace Tag is missing");
@@ -449,7 +449,8 @@ namespace PacMap.Anonymize.Templates.Items
 							if (replace != null)
 							{
 								___Anon__TCP__WindowSize = tmp;
-								TryParseInt(replace, out ___Anon__TCP__WindowSize_ReplaceWith);
+								if (!TryParseInt(replace, out ___Anon__TCP__WindowSize_ReplaceWith))
+									AppSettings.AddNewError("TCP Window Size Replace Tag has bad value");
 							}
 							else
 								AppSettings.AddNewError("TCP Window Size Replace Tag is missing");
@@ -481,7 +482,8 @@ namespace PacMap.Anonymize.Templates.Items
 							if (replace != null)
 							{
 								___Anon__TCP__UrgentPointer = tmp;
-								TryParseInt(replace, out ___Anon__TCP__UrgentPointer_ReplaceWith);
+								if (!TryParseInt(replace, out ___Anon__TCP__UrgentPointer_ReplaceWith))
+									AppSettings.AddNewError("TCP Urgent Pointer Replace Tag has bad value");
 							}
 							else
 								AppSettings.AddNewError("TCP Urgent Pointer Replace Tag is missing");
@@ -498,8 +500,8 @@ namespace PacMap.Anonymize.Templates.Items
 				string anon = (string)header.Attribute("anon");
 				string replace = (string)header.Attribute("replace");
 
-				// The replacement must fit a byte. Text that is too large, such as "0x1FF", gives
-				// 0 while the type is still set to Static.
+				// The replacement must fit a byte. Text that is too large, such as "0x1FF", is
+				// reported.
 				if (anon != null)
 				{
 					AnonContentType AnonMapping;
@@ -514,7 +516,8 @@ namespace PacMap.Anonymize.Templates.Items
 							if (replace != null)
 							{
 								___Anon__TCP__HeaderOptions = tmp;
-								TryParseByte(replace, out ___Anon__TCP__HeaderOptions_ReplaceWith);
+								if (!TryParseByte(replace, out ___Anon__TCP__HeaderOptions_ReplaceWith))
+									AppSettings.AddNewError("TCP Header Options Replace Tag has bad value");
 							}
 							else
 								AppSettings.AddNewError("TCP Header Options Replace Tag is missing");
@@ -556,8 +559,9 @@ namespace PacMap.Anonymize.Templates.Items
 							{
 								___Anon__TCP__Content = _anon_content_type;
 								// A byte is expected. Text that does not parse, or that is out of
-								// range, gives 0.
-								TryParseByte(replace, out ___Anon__TCP__Content_ReplaceWith);
+								// range, is reported.
+								if (!TryParseByte(replace, out ___Anon__TCP__Content_ReplaceWith))
+									AppSettings.AddNewError("TCP Content Replace Tag has bad value");
 								return;
 							}
 
@@ -613,46 +617,46 @@ namespace PacMap.Anonymize.Templates.Items
 				destination_port.SetAttributeValue("value-action", ___Anon__TCP__Destination.Command);
 				local_port.SetAttributeValue("value-action", ___Anon__TCP__Local.Command);
 				remote_port.SetAttributeValue("value-action", ___Anon__TCP__Remote.Command);
-				seq.SetAttributeValue("anon", GeneralExt.ConvertToString(Temp__TCP.___Anon__TCP__SequenceNumber));
-				ack.SetAttributeValue("anon", GeneralExt.ConvertToString(Temp__TCP.___Anon__TCP__AcknowledgmentNumber));
-				flags.SetAttributeValue("anon", GeneralExt.ConvertToString(Temp__TCP.___Anon__TCP__Flags));
-				window_size.SetAttributeValue("anon", GeneralExt.ConvertToString(Temp__TCP.___Anon__TCP__WindowSize));
-				urgent.SetAttributeValue("anon", GeneralExt.ConvertToString(Temp__TCP.___Anon__TCP__UrgentPointer));
-				header.SetAttributeValue("anon", GeneralExt.ConvertToString(Temp__TCP.___Anon__TCP__HeaderOptions));
-				content.SetAttributeValue("content-anon", GeneralExt.ConvertToString(Temp__TCP.___Anon__TCP__Content));
+				seq.SetAttributeValue("anon", GeneralExt.ConvertToString(this.___Anon__TCP__SequenceNumber));
+				ack.SetAttributeValue("anon", GeneralExt.ConvertToString(this.___Anon__TCP__AcknowledgmentNumber));
+				flags.SetAttributeValue("anon", GeneralExt.ConvertToString(this.___Anon__TCP__Flags));
+				window_size.SetAttributeValue("anon", GeneralExt.ConvertToString(this.___Anon__TCP__WindowSize));
+				urgent.SetAttributeValue("anon", GeneralExt.ConvertToString(this.___Anon__TCP__UrgentPointer));
+				header.SetAttributeValue("anon", GeneralExt.ConvertToString(this.___Anon__TCP__HeaderOptions));
+				content.SetAttributeValue("content-anon", GeneralExt.ConvertToString(this.___Anon__TCP__Content));
 
-				source_port.SetAttributeValue("mask", Temp__TCP.___Anon__TCP__Source_Mask.ToString());
-				destination_port.SetAttributeValue("mask", Temp__TCP.___Anon__TCP__Destination_Mask.ToString());
-				local_port.SetAttributeValue("mask", Temp__TCP.___Anon__TCP__Local_Mask.ToString());
-				remote_port.SetAttributeValue("mask", Temp__TCP.___Anon__TCP__Remote_Mask.ToString());
+				source_port.SetAttributeValue("mask", this.___Anon__TCP__Source_Mask.ToString());
+				destination_port.SetAttributeValue("mask", this.___Anon__TCP__Destination_Mask.ToString());
+				local_port.SetAttributeValue("mask", this.___Anon__TCP__Local_Mask.ToString());
+				remote_port.SetAttributeValue("mask", this.___Anon__TCP__Remote_Mask.ToString());
 
 				// replace is written only for Static, just as Import requires it only for Static.
 				// It is written in hex with the 0x prefix, which the TryParse helpers read back.
 				// For example, 255 is written as "0xFF".
-				if (Temp__TCP.___Anon__TCP__SequenceNumber == AnonymizationType.Static)
-					seq.SetAttributeValue("replace", string.Format("0x{0:X}", Temp__TCP.___Anon__TCP__SequenceNumber_ReplaceWith));
+				if (this.___Anon__TCP__SequenceNumber == AnonymizationType.Static)
+					seq.SetAttributeValue("replace", string.Format("0x{0:X}", this.___Anon__TCP__SequenceNumber_ReplaceWith));
 
-				if (Temp__TCP.___Anon__TCP__AcknowledgmentNumber == AnonymizationType.Static)
-					ack.SetAttributeValue("replace", string.Format("0x{0:X}", Temp__TCP.___Anon__TCP__AcknowledgmentNumber_ReplaceWith));
+				if (this.___Anon__TCP__AcknowledgmentNumber == AnonymizationType.Static)
+					ack.SetAttributeValue("replace", string.Format("0x{0:X}", this.___Anon__TCP__AcknowledgmentNumber_ReplaceWith));
 
 				// The X format writes a negative int as eight hex digits. For example, -1 is
 				// written as "0xFFFFFFFF", which TryParseInt reads back as -1.
-				if (Temp__TCP.___Anon__TCP__Flags == AnonymizationType.Static)
-					flags.SetAttributeValue("replace", string.Format("0x{0:X}", Temp__TCP.___Anon__TCP__Flags_ReplaceWith));
+				if (this.___Anon__TCP__Flags == AnonymizationType.Static)
+					flags.SetAttributeValue("replace", string.Format("0x{0:X}", this.___Anon__TCP__Flags_ReplaceWith));
 
-				if (Temp__TCP.___Anon__TCP__WindowSize == AnonymizationType.Static)
-					window_size.SetAttributeValue("replace", string.Format("0x{0:X}", Temp__TCP.___Anon__TCP__WindowSize_ReplaceWith));
+				if (this.___Anon__TCP__WindowSize == AnonymizationType.Static)
+					window_size.SetAttributeValue("replace", string.Format("0x{0:X}", this.___Anon__TCP__WindowSize_ReplaceWith));
 
-				if (Temp__TCP.___Anon__TCP__UrgentPointer == AnonymizationType.Static)
-					urgent.SetAttributeValue("replace", string.Format("0x{0:X}", Temp__TCP.___Anon__TCP__UrgentPointer_ReplaceWith));
+				if (this.___Anon__TCP__UrgentPointer == AnonymizationType.Static)
+					urgent.SetAttributeValue("replace", string.Format("0x{0:X}", this.___Anon__TCP__UrgentPointer_ReplaceWith));
 
-				if (Temp__TCP.___Anon__TCP__HeaderOptions == AnonymizationType.Static)
-					header.SetAttributeValue("replace", string.Format("0x{0:X}", Temp__TCP.___Anon__TCP__HeaderOptions_ReplaceWith));
+				if (this.___Anon__TCP__HeaderOptions == AnonymizationType.Static)
+					header.SetAttributeValue("replace", string.Format("0x{0:X}", this.___Anon__TCP__HeaderOptions_ReplaceWith));
 
 				// Content uses AnonContentType, so Static is compared on that enum rather than on
 				// AnonymizationType.
-				if (Temp__TCP.___Anon__TCP__Content == AnonContentType.Static)
-					content.SetAttributeValue("replace", string.Format("0x{0:X}", Temp__TCP.___Anon__TCP__Content_ReplaceWith));
+				if (this.___Anon__TCP__Content == AnonContentType.Static)
+					content.SetAttributeValue("replace", string.Format("0x{0:X}", this.___Anon__TCP__Content_ReplaceWith));
 
 				// The order of these Add calls sets the order of the options in the file. Import
 				// looks options up by name, so the order does not affect reading.

@@ -36,24 +36,23 @@ namespace PacMap.Anonymize.Templates.Items
         public byte Content_ReplaceWith { get { return ___Anon__UDP__Content_ReplaceWith; } }
 
         /// <summary>
-        /// All rule fields are static, so every Temp__UDP instance shares one set of settings, and
-        /// an Import through any instance changes what every other instance reports and exports.
+        /// Each Temp__UDP instance holds the settings of the template that owns it.
         /// </summary>
-        static AnonymizationType ___Anon__UDP__General = AnonymizationType.None;
-        static byte ___Anon__UDP__General_ReplaceWith = 0x00;
+        AnonymizationType ___Anon__UDP__General = AnonymizationType.None;
+        byte ___Anon__UDP__General_ReplaceWith = 0x00;
 
-        static AnonValueTransaction ___Anon__UDP__Local = new AnonValueTransaction();
-        static AnonValueTransaction ___Anon__UDP__Remote = new AnonValueTransaction();
-        static AnonValueTransaction ___Anon__UDP__Source = new AnonValueTransaction();
-        static AnonValueTransaction ___Anon__UDP__Destination = new AnonValueTransaction();
+        AnonValueTransaction ___Anon__UDP__Local = new AnonValueTransaction();
+        AnonValueTransaction ___Anon__UDP__Remote = new AnonValueTransaction();
+        AnonValueTransaction ___Anon__UDP__Source = new AnonValueTransaction();
+        AnonValueTransaction ___Anon__UDP__Destination = new AnonValueTransaction();
 
-        static MaskPorts ___Anon__UDP__Local_Mask = new MaskPorts();
-        static MaskPorts ___Anon__UDP__Remote_Mask = new MaskPorts();
-        static MaskPorts ___Anon__UDP__Source_Mask = new MaskPorts();
-        static MaskPorts ___Anon__UDP__Destination_Mask = new MaskPorts();
+        MaskPorts ___Anon__UDP__Local_Mask = new MaskPorts();
+        MaskPorts ___Anon__UDP__Remote_Mask = new MaskPorts();
+        MaskPorts ___Anon__UDP__Source_Mask = new MaskPorts();
+        MaskPorts ___Anon__UDP__Destination_Mask = new MaskPorts();
 
-        static AnonContentType ___Anon__UDP__Content = AnonContentType.Standard;
-        static byte ___Anon__UDP__Content_ReplaceWith = 0x00;
+        AnonContentType ___Anon__UDP__Content = AnonContentType.Standard;
+        byte ___Anon__UDP__Content_ReplaceWith = 0x00;
 
         public void Import(XElement element) {
 
@@ -332,17 +331,19 @@ namespace PacMap.Anonymize.Templates.Items
 
                                     // check for replace value
                                     byte _chk;
+                                    bool _parsed;
                                     // A "0x" or "0X" prefix means hex, so "0x1F" gives 31. Any
                                     // other text is read as decimal in the current culture, so
                                     // "31" also gives 31.
                                     if (_rep.StartsWith("0x", StringComparison.OrdinalIgnoreCase)) {
-                                        byte.TryParse(_rep.Substring(2), NumberStyles.HexNumber, CultureInfo.InvariantCulture, out _chk);
+                                        _parsed = byte.TryParse(_rep.Substring(2), NumberStyles.HexNumber, CultureInfo.InvariantCulture, out _chk);
                                     }
                                     else {
-                                        byte.TryParse(_rep, out _chk);
+                                        _parsed = byte.TryParse(_rep, out _chk);
                                     }
                                     // A failed TryParse sets _chk to 0, so text such as "0xZZ" or
-                                    // "300" silently becomes 0x00 and no error is logged.
+                                    // "300" becomes 0x00 and is reported.
+                                    if (!_parsed) AppSettings.AddNewError("UDP Content Replace Tag has bad value");
                                     ___Anon__UDP__Content_ReplaceWith = _chk;
                                 }
                                 else {
