@@ -128,7 +128,7 @@ namespace PacMap.Anonymize
         }
         // IPv6 is hashed from its textual form, as IPv4 is.
         if (realInput == AnonimizatorInput.IPv6)
-          output = hf.HashThis(System.Net.IPAddress.Parse((string)input).GetAddressBytes()).ConvertIPv6ToString();
+          output = hf.HashThis(System.Net.IPAddress.Parse((input as string) ?? "::").GetAddressBytes()).ConvertIPv6ToString();
       }
     }
   }

@@ -317,8 +317,9 @@ namespace PacMap.Protocols {
 			_anonymizator.AnonMap(hOptions, out __headerOptionsNewObj, packet.AnonSettings.TCP.HeaderOptions,
 				packet.AnonSettings.TCP.HeaderOptions_ReplaceWith, hOptions.Length);
 
-			// Ports are replaced by their masked values only when a rule is set. The source/destination block runs
-			// afterwards and, through packet.Direction, overrides the same two fields.
+			// Ports are replaced by their masked values only when a rule is set. The
+			// source/destination block runs afterwards and, through packet.Direction, overrides the
+			// same two fields.
 			if ((!packet.AnonSettings.TCP.Local.IsEmpty) || (!packet.AnonSettings.TCP.Remote.IsEmpty)) {
 				Port = __localPortNew;
 				RemotePort = __remotePortNew;
