@@ -30,13 +30,13 @@ namespace TestWait
             Console.Write("{0} ", text);
 
             right = Console.CursorLeft;
-            var now   = DateTime.Now;
+            var start = DateTime.Now;
             var count = true;
 
             while (count)
             {
-                var rest = DateTime.Now;
-                var sec  = (int)(rest - now).TotalSeconds;
+                var current = DateTime.Now;
+                var sec  = (int)(current - start).TotalSeconds;
                 // The loop overshoots by one pass: it ends only once elapsed whole seconds exceed
                 // time, after showing 0.
                 if (sec <= time)
