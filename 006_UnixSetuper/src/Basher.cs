@@ -43,18 +43,18 @@ namespace UnixSetuper
             // A line that starts with '[', ends with ']' and is at least three characters long
             // opens a section; every later line up to the next title belongs to that section.
             string[] lines = System.IO.File.ReadAllLines(path);
-            IList<IList<string>> head = new List<IList<string>>();
+            IList<IList<string>> sections = new List<IList<string>>();
             bool isTextFlow = false;
             IList<string> buffer = new List<string>();
             // Lines before the first title collect into this list, which is removed from the
             // sections after the loop.
-            IList<string> failureBuffer = buffer;
+            IList<string> untitledLines = buffer;
 
             foreach (string input in lines)
             {
                 if(CheckForTitle(input) == true)
                 {
-                    head.Add(buffer);
+                    sections.Add(buffer);
                     buffer = new List<string>();
                     buffer.Add(input);
                     isTextFlow = false;
@@ -70,18 +70,18 @@ namespace UnixSetuper
                 }
             }
 
-            head.Add(buffer);
-            head.Remove(failureBuffer);
+            sections.Add(buffer);
+            sections.Remove(untitledLines);
 
             this.tasks = new List<KeyValuePair<string, IList<string>>>();
 
-            foreach(IList<string> il in head)
+            foreach(IList<string> section in sections)
             {
                 // A section needs its title plus at least one line; a title with nothing under it
                 // is dropped.
-                if(il.Count() >= 2)
+                if(section.Count() >= 2)
                 {
-                    string title = il[0];
+                    string title = section[0];
 
                     // Strips the brackets: "[Install]" becomes "Install".
                     if(title.Length > 2) title = title.Substring(1, title.Length - 2);
@@ -90,7 +90,7 @@ namespace UnixSetuper
 
                     // Copies every line after the title in order, so a section of 4 lines yields 3
                     // commands.
-                    for(int i = 2; i <= il.Count; i++) commands.Add(il[i-1]);
+                    for(int i = 2; i <= section.Count; i++) commands.Add(section[i-1]);
 
                     KeyValuePair<string, IList<string>> s = new KeyValuePair<string, IList<string>>(title, commands);
 
@@ -115,7 +115,7 @@ namespace UnixSetuper
             return r;
         }
 
-        private void RunCommands(string name, IList<string> obj)
+        private void RunCommands(string name, IList<string> commands)
         {
             tracer.NewOperation(name);
 
@@ -123,9 +123,9 @@ namespace UnixSetuper
 
             try
             {
-                for(int i = 1; i <= obj.Count; i++)
+                for(int i = 1; i <= commands.Count; i++)
                 {
-                    string cmd = obj[i-1];
+                    string cmd = commands[i-1];
 
                     // After a failed test the remaining lines are skipped and the bar is no longer
                     // advanced.
@@ -177,7 +177,7 @@ namespace UnixSetuper
                         }
 
                         // Progress follows the line index: the 3rd of 4 lines shows 75 percent.
-                        Update(i, obj.Count);
+                        Update(i, commands.Count);
                     }
                 }
             }
@@ -217,7 +217,7 @@ namespace UnixSetuper
         {
             // An empty section never reaches here, since the loop does not run, so all is never
             // zero.
-            double val = ((double)index / (double)all);
+            double val = ((double)index / all);
             int current = (int)(val * 100);
 
             this.Update(current);

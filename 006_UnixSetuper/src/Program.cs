@@ -20,8 +20,8 @@ namespace UnixSetuper
                 Console.Clear();
 
                 environment = new OldProgram();
-                Basher nex = new Basher(environment, target);
-                nex.Start();
+                Basher basher = new Basher(environment, target);
+                basher.Start();
             }
         }
 

@@ -52,16 +52,16 @@ namespace UnixSetuper
 
                             if(formulaLess.Contains('(') && formulaLess.Contains(')'))
                             {
-                                int standard = formulaLess.IndexOf('(');
+                                int start = formulaLess.IndexOf('(');
                                 int stop = formulaLess.IndexOf(')');
 
                                 // An empty path, "()", is rejected. A path containing ')' is cut
                                 // at the first one.
-                                if(stop > standard + 1)
+                                if(stop > start + 1)
                                 {
                                     // This keeps both parentheses; they are removed below once
                                     // checked.
-                                    string path = formulaLess.Substring(standard, (stop - standard) + 1);
+                                    string path = formulaLess.Substring(start, (stop - start) + 1);
 
                                     if(formulaLess.Length > stop)
                                     {

@@ -7,8 +7,8 @@ namespace UnixSetuper.Tracer
     /// </summary>
     public class ProgressBar
     {
-        private int appSettingsX = 0;
-        private int appSettingsY = 0;
+        private int consoleMaxX = 0;
+        private int consoleMaxY = 0;
 
         private bool actuallyWritingonSTDOUT = true;
 
@@ -31,8 +31,8 @@ namespace UnixSetuper.Tracer
         /// <param name="consoleMaxY"></param>
         public ProgressBar(int consoleMaxX, int consoleMaxY, bool activated)
         {
-            this.appSettingsX = consoleMaxX;
-            this.appSettingsY = consoleMaxY;
+            this.consoleMaxX = consoleMaxX;
+            this.consoleMaxY = consoleMaxY;
             this.actuallyWritingonSTDOUT = activated;
 
             this.InitializeObject();
@@ -47,8 +47,8 @@ namespace UnixSetuper.Tracer
         public ProgressBar(string title, int consoleMaxX, int consoleMaxY, bool activated)
         {
             this.title = title;
-            this.appSettingsX = consoleMaxX;
-            this.appSettingsY = consoleMaxY;
+            this.consoleMaxX = consoleMaxX;
+            this.consoleMaxY = consoleMaxY;
             this.actuallyWritingonSTDOUT = activated;
 
             this.InitializeObject();
@@ -96,7 +96,7 @@ namespace UnixSetuper.Tracer
             Console.CursorTop = this.where;
 
             // Clears the whole row with the current colors before writing the title.
-            for(int i = 0; i < this.appSettingsX; i++)
+            for(int i = 0; i < this.consoleMaxX; i++)
                 Console.Write(" ");
 
             Console.CursorLeft = 0;
@@ -106,7 +106,7 @@ namespace UnixSetuper.Tracer
             this.left = Console.CursorLeft;
             // The bar runs from just after "title [" up to three columns before the edge, leaving
             // room for the closing "]".
-            this.right = appSettingsX - 3;
+            this.right = consoleMaxX - 3;
 
             Console.CursorLeft = this.right + 1;
             Console.Write("]");
