@@ -75,7 +75,7 @@ namespace Tests
             {
                 BeginForm window = MainThreadClass.mainWindow;
                 if (window != null && next < steps.Length && steps[next](window)) next++;
-                if (DateTime.Now > deadline) MainThreadClass.mainThread.IsExitting = true;
+                if (DateTime.Now > deadline) MainThreadClass.mainThread.IsExiting = true;
             };
             MainThreadClass.mainWindow = null;
             closer.Start();

@@ -19,7 +19,7 @@ namespace First
         /// Stays false unless Exit is used from an install or uninstall page, where it takes that
         /// page's IsCorrect.
         /// </summary>
-        private Boolean wasSuccessfull;
+        private Boolean wasSuccessful;
 
         /* ------------------ public constants and members -------------------*/
         public static readonly Color FOREGROUND_COLOR = System.Drawing.Color.FromArgb(43, 102, 202);
@@ -32,9 +32,9 @@ namespace First
             get { return whattodo; }
         }
         /* ------------ getters and setters ---------------------------- */
-        public Boolean WasSuccessfull
+        public Boolean WasSuccessful
         {
-            get { return wasSuccessfull; }
+            get { return wasSuccessful; }
         }
         /* ------------ constructor ---------------------------- */
         public BeginForm()
@@ -137,17 +137,17 @@ namespace First
             { }
             if (installMenu != null)
             {
-                wasSuccessfull = installMenu.IsCorrect;
+                wasSuccessful = installMenu.IsCorrect;
             }
 
             // At most one of these pages exists, since both remove the welcome page, which is
             // needed to reach the other.
             if (uninstallMenu != null)
             {
-                wasSuccessfull = uninstallMenu.IsCorrect;
+                wasSuccessful = uninstallMenu.IsCorrect;
             }
             // Raised before Close() so the flag is already set while the form closes.
-            MainThreadClass.mainThread.IsExitting = true;
+            MainThreadClass.mainThread.IsExiting = true;
             Close();
         }
         /* ----------------------------------------------- */

@@ -39,8 +39,8 @@ namespace First
         private Int32 buttonWidth;
         private Int32 buttonHeight;
         private Int32 buttonLeft;
-        private Int32 buttonRight;
-        private AnchorStyles buttonAchnor;
+        private Int32 buttonTop;
+        private AnchorStyles buttonAnchor;
         /// <summary>
         /// The visible part. This class is a Component, not a Control, so nothing shows until Add
         /// places the box in a container.
@@ -101,24 +101,24 @@ namespace First
         {
             get
             {
-                return buttonRight;
+                return buttonTop;
             }
             set
             {
-                buttonRight = value;
-                box.Top = buttonRight;
+                buttonTop = value;
+                box.Top = buttonTop;
             }
         }
         public AnchorStyles Anchor
         {
             get
             {
-                return buttonAchnor;
+                return buttonAnchor;
             }
             set
             {
-                buttonAchnor = value;
-                box.Anchor = buttonAchnor;
+                buttonAnchor = value;
+                box.Anchor = buttonAnchor;
             }
         }
         public bool Activated

@@ -60,12 +60,10 @@ namespace First
             contentPanel.BackColor = backcolor;
             statusPanel.BackColor = backcolor;
             destinationText.BackColor = backcolor;
-            destinationText.BackColor = backcolor;
 
             // initialize value
-            string _path = Environment.GetFolderPath(Environment.SpecialFolder.ProgramFiles) + @"\Pacmap";
             // Goes through the setter so the text box shows the default folder from the start.
-            Path = _path;
+            Path = Environment.GetFolderPath(Environment.SpecialFolder.ProgramFiles) + @"\Pacmap";
         }
 
         /* ----------------------------------------------------- */

@@ -175,11 +175,7 @@ namespace First
                             {
                                 // The one-second pause before each step keeps the animation
                                 // visible even when a step finishes at once.
-                                Action sleep = () =>
-                                {
-                                    Thread.Sleep(1000);
-                                };
-                                sleep();
+                                Thread.Sleep(1000);
 
                                 index++;
                                 var action = job.Key;

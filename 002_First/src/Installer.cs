@@ -31,7 +31,7 @@ namespace First
         private static string authCDFPrefix ="";
         private static string comments = "";
         private static string contact = "";
-        private static string displayNamy = "Packet Mapper";
+        private static string displayName = "Packet Mapper";
         private static long estimatedSize = 283000;
         private static string helpLink ="http://www.product.example";
         private static string helpTelephone = "";
@@ -116,7 +116,7 @@ namespace First
             {
                 // The three version checks each read the registry again; if the version value
                 // cannot be read, none of them matches and the result stays Install.
-                if (isInstalledHigherVersion())
+                if (IsInstalledHigherVersion())
                     toDo = WhatToDo.NoAction;
                 else if (IsInstalledLowerVersion())
                 {
@@ -232,7 +232,7 @@ namespace First
             return result;
         }
 
-        private static bool isInstalledHigherVersion()
+        private static bool IsInstalledHigherVersion()
         {
             bool result = false;
             double v;
@@ -492,8 +492,7 @@ namespace First
         /// </summary>
         private static KeyValuePair<Action, KeyValuePair<int, string>> CreatePair(Action action, int percentage, string error)
         {
-            var o2 = new KeyValuePair<int, string>(percentage, error);
-            return new KeyValuePair<Action, KeyValuePair<int, string>>(action, o2);
+            return new KeyValuePair<Action, KeyValuePair<int, string>>(action, new KeyValuePair<int, string>(percentage, error));
         }
         #endregion
 
@@ -511,7 +510,7 @@ namespace First
         }
         #endregion
 
-        #region WindowsUninstaller_Unmake
+        #region WindowsInstaller_Unmake
         private static void WindowsInstaller_Unmake()
         {
             RegistryKey box = Registry.LocalMachine.OpenSubKey("Software", true);
@@ -535,7 +534,7 @@ namespace First
         }
         #endregion
 
-        #region WindowsUninstaller_Make
+        #region WindowsInstaller_Make
         // Implement own Uninstaller
         private static void WindowsInstaller_Make()
         {
@@ -553,7 +552,7 @@ namespace First
             box.SetValue("AuthorizedCDFPrefix", authCDFPrefix);
             box.SetValue("Comments", comments);
             box.SetValue("Contact", contact);
-            box.SetValue("DisplayName", displayNamy);
+            box.SetValue("DisplayName", displayName);
             box.SetValue("DisplayVersion", VERSION.ToString());
             // estimatedSize is cast to int because RegistryValueKind.DWord requires a 32-bit
             // value.
@@ -594,9 +593,7 @@ namespace First
             string[] args = Environment.GetCommandLineArgs();
             // The first command-line argument is the path of the running setup executable, which
             // is copied to become the uninstaller.
-            string av = args.First();
-
-            FileInfo binary = new FileInfo(av);
+            FileInfo binary = new FileInfo(args.First());
             if (binary.Exists)
             {
                 DirectoryInfo installerProduct = new DirectoryInfo(windowsFolder + "/installer");

@@ -15,10 +15,10 @@ namespace First
         {
             // Administrator role membership of the current identity. Under UAC, a non-elevated
             // token reports false here.
-            System.Security.Principal.WindowsPrincipal pr = new System.Security.Principal.WindowsPrincipal(System.Security.Principal.WindowsIdentity.GetCurrent());
+            System.Security.Principal.WindowsPrincipal principal = new System.Security.Principal.WindowsPrincipal(System.Security.Principal.WindowsIdentity.GetCurrent());
 
             // This checks to see if the user is an administrator.
-            bool isElevated = pr.IsInRole(System.Security.Principal.WindowsBuiltInRole.Administrator);
+            bool isElevated = principal.IsInRole(System.Security.Principal.WindowsBuiltInRole.Administrator);
 
             // 2nd cmd line argument to prevent elevating when already elevated program is restarting
             bool noElevating = false;
@@ -75,12 +75,10 @@ namespace First
 
         /// <summary>
         /// Runs the form by pumping messages by hand instead of Application.Run. It returns the
-        /// form's success flag once something sets IsExitting.
+        /// form's success flag once something sets IsExiting.
         /// </summary>
         public static Boolean StartInstaller()
         {
-            Boolean Back = false;
-
             Application.EnableVisualStyles();
             Application.SetCompatibleTextRenderingDefault(false);
 
@@ -89,7 +87,7 @@ namespace First
 
             // Busy loop, so it keeps a CPU core busy until exit. Exceptions raised by handlers
             // during DoEvents are shown as Windows Forms shows them, and the loop keeps running.
-            while (newInstance.IsExitting == false)
+            while (newInstance.IsExiting == false)
             {
                 try
                 {
@@ -102,19 +100,17 @@ namespace First
             }
 
             // mainWindow is set by InitializeThread, so it is non-null by this point.
-            Back = mainWindow.WasSuccessfull;
-
-            return Back;
+            return mainWindow.WasSuccessful;
         }
 
         public class MainThread
         {
-            public bool IsExitting { get; set; }
+            public bool IsExiting { get; set; }
             public bool NewThread { get; set; }
 
             public MainThread()
             {
-                IsExitting = false;
+                IsExiting = false;
                 NewThread = false;
                 // The last constructed instance is published through the static field.
                 mainThread = this;

@@ -110,11 +110,9 @@ namespace First
                             index++;
                             // Pauses one second per job on the worker thread so each step stays
                             // visible.
-                            var invoke = new Action(() => { Thread.Sleep(1000); });
-                            invoke();
+                            Thread.Sleep(1000);
                             var action = job.Key;
-                            var pair = job.Value;
-                            int percent = pair.Key;
+                            int percent = job.Value.Key;
                             // The error text is taken before the action runs, so a throw reports
                             // the text of the job that failed.
                             error = job.Value.Value;
