@@ -26,8 +26,8 @@ namespace PacMap.Anonymize
     {
       output = null;
       AnonimizatorInput realInput = AnonimizatorInput.Unspecified;
-      var reali = tag as AnonimizatorInput?;
-      if (reali != null) realInput = reali.Value;
+      var taggedInput = tag as AnonimizatorInput?;
+      if (taggedInput != null) realInput = taggedInput.Value;
       
       if (type == AnonymizationType.None) output = input;
       else if (type == AnonymizationType.Static)
@@ -57,15 +57,14 @@ namespace PacMap.Anonymize
         if (realInput == AnonimizatorInput.IPv6) size = 16;
         if (realInput == AnonimizatorInput.Unspecified) 
         {
-          var realSt = tag as int?; 
-          size = (realSt==null)?0:realSt.GetValueOrDefault();
+          var byteCount = tag as int?; 
+          size = (byteCount==null)?0:byteCount.GetValueOrDefault();
         }
                 
         // One generator serves every call, so fields mapped close together get their own values.
-        Random r = random;
         byte[] b = new byte[size];
         // Next(255) yields 0..254, so the byte 255 never appears.
-        for (int i = 0; i <= size - 1; i++) b[i] = (byte)(r.Next(255));
+        for (int i = 0; i <= size - 1; i++) b[i] = (byte)random.Next(255);
 
         if (realInput == AnonimizatorInput.BYTE) output = (int)b[0];
         // The random bytes are joined big-endian, for example 0x12,0x34 give 0x1234.
@@ -84,8 +83,8 @@ namespace PacMap.Anonymize
         if (realInput == AnonimizatorInput.IPv6) size = 16;
         if (realInput == AnonimizatorInput.Unspecified)
         {
-          var realSt = tag as int?;
-          size = (realSt == null) ? 0 : realSt.GetValueOrDefault();
+          var byteCount = tag as int?;
+          size = (byteCount == null) ? 0 : byteCount.GetValueOrDefault();
         }
 
         byte[] b = new byte[size];
@@ -122,9 +121,8 @@ namespace PacMap.Anonymize
         if (realInput == AnonimizatorInput.Unspecified) output = b;
         if (realInput == AnonimizatorInput.IPv4)
         {
-          var realStr = input as string;
-          string s = (realStr == null) ? "0.0.0.0" : realStr;
-          output = (hf.HashThis(s.ConvertIPv4ToArray())).ConvertIPv4ToString();           
+          string address = (input as string) ?? "0.0.0.0";
+          output = hf.HashThis(address.ConvertIPv4ToArray()).ConvertIPv4ToString();
         }
         // IPv6 is hashed from its textual form, as IPv4 is.
         if (realInput == AnonimizatorInput.IPv6)

@@ -12,7 +12,7 @@ namespace PacMap.Anonymize
     public class HashFunction
     {
         private HashType type;
-        private string actionDiscription = "default";
+        private string actionDescription = "default";
         private Operation action;
 
         public HashFunction()
@@ -24,7 +24,7 @@ namespace PacMap.Anonymize
         public HashFunction(String userAction)
         {
             type = HashType.User;
-            if((userAction != null)&&(userAction != "")) actionDiscription = userAction;
+            if((userAction != null)&&(userAction != "")) actionDescription = userAction;
             ParseUserOperations();
         }
 
@@ -34,7 +34,7 @@ namespace PacMap.Anonymize
 
             if (type == HashType.User)
             {
-                if ((userAction != null) && (userAction != "")) actionDiscription = userAction;
+                if ((userAction != null) && (userAction != "")) actionDescription = userAction;
                 ParseUserOperations();
             }
         }
@@ -45,7 +45,7 @@ namespace PacMap.Anonymize
             {
                 case HashType.User: return UserHash(input);
                 case HashType.MD5:
-                case HashType.SHA1: return KnownAlgorythmHash(input);
+                case HashType.SHA1: return KnownAlgorithmHash(input);
             }
 
             return null;
@@ -64,8 +64,8 @@ namespace PacMap.Anonymize
             // Splitting on digits and spaces leaves only operator runs. Splitting on operators
             // leaves only numbers, so an adjacent "+-" becomes one entry and fails the operator
             // check.
-            String[] operations = actionDiscription.Split(operActC, StringSplitOptions.RemoveEmptyEntries);
-            String[] numbers = actionDiscription.Split(numbActC, StringSplitOptions.RemoveEmptyEntries);
+            String[] operations = actionDescription.Split(operActC, StringSplitOptions.RemoveEmptyEntries);
+            String[] numbers = actionDescription.Split(numbActC, StringSplitOptions.RemoveEmptyEntries);
 
             Int32[] nums = null;
             Int32 parsedNumber;
@@ -151,19 +151,19 @@ namespace PacMap.Anonymize
             return result.ToArray();
         }
 
-        private Byte[] KnownAlgorythmHash(Byte[] input)
+        private Byte[] KnownAlgorithmHash(Byte[] input)
         {
             IList<Byte> result = new List<Byte>();
 
-            HashAlgorithm HA = null;
+            HashAlgorithm algorithm = null;
 
-            if (type == HashType.MD5) HA = MD5.Create();
-            if (type == HashType.SHA1) HA = new SHA1Managed();
+            if (type == HashType.MD5) algorithm = MD5.Create();
+            if (type == HashType.SHA1) algorithm = new SHA1Managed();
 
-            HA.Initialize();
+            algorithm.Initialize();
 
-            Byte[] hash = HA.ComputeHash(input);
-            HA.Dispose();
+            Byte[] hash = algorithm.ComputeHash(input);
+            algorithm.Dispose();
             // The digest is tiled to cover the input. With 16-byte MD5 and 40 input bytes, that is
             // 2 full copies plus 8 more bytes.
             Int32 times = input.Length / hash.Length;

@@ -63,10 +63,10 @@ namespace PacMap.Packet
             totalLength = (int)stream.Length;
 
             // parsing frame header
-            byte[] arrIP = new byte[16];
+            byte[] frameHeader = new byte[16];
             // The 16-byte frame record header comes first and is read before the Ethernet header.
-            stream.Read(arrIP, 0, 16);
-            frame = new Frame(arrIP);
+            stream.Read(frameHeader, 0, 16);
+            frame = new Frame(frameHeader);
 
             // parsing source, destination directions
             stream.Read(direction, 0, 12);
@@ -108,10 +108,10 @@ namespace PacMap.Packet
 
             // checking ethernet II or IEEE 802.3
             // EthernetII or ARP check if the answer is arp
-            byte[] arrTmp = new byte[2];
-            stream.Read(arrTmp, 0, 2);
+            byte[] etherType = new byte[2];
+            stream.Read(etherType, 0, 2);
             // Only EtherType 0x0800 is accepted; Save writes 0x0000 when this check fails.
-            isEth2 = (arrTmp[0] == 0x08 && arrTmp[1] == 0x00); // ethernetII or EAPoL - IPv4 or ARP or 802.1X/EAPoL
+            isEth2 = (etherType[0] == 0x08 && etherType[1] == 0x00); // ethernetII or EAPoL - IPv4 or ARP or 802.1X/EAPoL
             if (!isEth2)
             {
                 lastError = string.Format("Aplication understands in this time only EthernetII network wire standards at position {0}", stream.Position - 2);

@@ -163,21 +163,16 @@ namespace PacMap.Packet
                 foreach (var item in uniqueCommunications)
                 {
                     num++;
-                    string text = "";
-                    for (int i = 1; i <= 15; i++)
-                    {
-                        text += " ";
-                    }
-                    var key = item.Key.Key.Key;
-                    var value = item.Key.Key.Value;
-                    var akey = item.Key.Value.Key;
-                    var avalue = item.Key.Value.Value;
+                    var localIP = item.Key.Key.Key;
+                    var remoteIP = item.Key.Key.Value;
+                    var localPort = item.Key.Value.Key;
+                    var remotePort = item.Key.Value.Value;
                     var count = ((IList<Packet>)item.Value).Count.ToString();
 
-                    IPLocals.Add(key);
-                    IPRemotes.Add(value);
-                    PortLocals.Add(akey.ToString());
-                    PortRemotes.Add(avalue.ToString());
+                    IPLocals.Add(localIP);
+                    IPRemotes.Add(remoteIP);
+                    PortLocals.Add(localPort.ToString());
+                    PortRemotes.Add(remotePort.ToString());
                     CountPackets.Add(count);
                 }
                 Table table;
@@ -406,10 +401,10 @@ namespace PacMap.Packet
 
         public bool LoadFile(string filename)
         {
-            FileInfo filenamei = new FileInfo(filename);
-            if (filenamei.Exists)
+            FileInfo file = new FileInfo(filename);
+            if (file.Exists)
             {
-                return LoadFile(filenamei);
+                return LoadFile(file);
             }
             isCorrect = false;
             return false;
@@ -549,45 +544,45 @@ namespace PacMap.Packet
                 if (uniqueCommunications.Keys.Any(item => (item.Key.Key == packet.IPLocal) && (item.Key.Value == packet.IPRemote) && (item.Value.Key == packet.LocalPort) && (item.Value.Value == packet.RemotePort)))
                 {
                     var entry = uniqueCommunications.Where(item => (item.Key.Key.Key == packet.IPLocal) && (item.Key.Key.Value == packet.IPRemote) && (item.Key.Value.Key == packet.LocalPort) && (item.Key.Value.Value == packet.RemotePort)).First();
-                    IList<Packet> ipss = ((IList<Packet>)entry.Value);
-                    ipss.Add(packet);
+                    IList<Packet> communicationPackets = ((IList<Packet>)entry.Value);
+                    communicationPackets.Add(packet);
                 }
                 else
                 {
-                    IList<Packet> ipss = new List<Packet>();
-                    ipss.Add(packet);
-                    uniqueCommunications[combo] = ipss;
+                    IList<Packet> communicationPackets = new List<Packet>();
+                    communicationPackets.Add(packet);
+                    uniqueCommunications[combo] = communicationPackets;
                 }
             }
 
             // Anon settings
 
-            IDictionary<KeyValuePair<KeyValuePair<string, string>, KeyValuePair<int, int>>, Template> aThis = new Dictionary<KeyValuePair<KeyValuePair<string, string>, KeyValuePair<int, int>>, Template>();
+            IDictionary<KeyValuePair<KeyValuePair<string, string>, KeyValuePair<int, int>>, Template> communicationTemplates = new Dictionary<KeyValuePair<KeyValuePair<string, string>, KeyValuePair<int, int>>, Template>();
 
             foreach(var item in uniqueCommunications)
             {
-                Template tThis = null;
+                Template template = null;
                 if (AppSettings.Templates.Items.Any(x => x.LocalIP == item.Key.Key.Key && x.RemoteIP == item.Key.Key.Value && x.LocalPort == item.Key.Value.Key && x.RemotePort == item.Key.Value.Value))
                 {
-                    tThis = AppSettings.Templates.Items.Where(x => x.LocalIP == item.Key.Key.Key && x.RemoteIP == item.Key.Key.Value && x.LocalPort == item.Key.Value.Key && x.RemotePort == item.Key.Value.Value).First();
+                    template = AppSettings.Templates.Items.Where(x => x.LocalIP == item.Key.Key.Key && x.RemoteIP == item.Key.Key.Value && x.LocalPort == item.Key.Value.Key && x.RemotePort == item.Key.Value.Value).First();
                 }
                 else
                 {
-                    tThis = AppSettings.Templates.Default;
+                    template = AppSettings.Templates.Default;
                 }
-                aThis[item.Key] = tThis;
+                communicationTemplates[item.Key] = template;
             }
 
             templateCollection = new Dictionary<Packet, Template>();
 
             foreach (var item in uniqueCommunications)
             {
-                var pThis = item.Value as IEnumerable<Packet>;
-                if (pThis != null)
+                var communicationPackets = item.Value as IEnumerable<Packet>;
+                if (communicationPackets != null)
                 {
-                    foreach (var packet in pThis)
+                    foreach (var packet in communicationPackets)
                     {
-                        templateCollection[packet] = aThis[item.Key];
+                        templateCollection[packet] = communicationTemplates[item.Key];
                     }
                 }
             }

@@ -77,7 +77,7 @@ namespace PacMap.Tracer
         private void NewOperation()
         {
             // purge console content
-            where = (int)Console.CursorTop;
+            where = Console.CursorTop;
             Console.BackgroundColor = backColor;
             Console.ForegroundColor = foreColor;
             Console.CursorLeft = 0;
@@ -108,8 +108,8 @@ namespace PacMap.Tracer
         {
             // ovladaci bod
             int maximalStep = right - left;
-            double prevzato = (double)percentage / 100;
-            int steps = (int)((double)maximalStep * 2 * prevzato);
+            double fraction = (double)percentage / 100;
+            int steps = (int)((double)maximalStep * 2 * fraction);
 
             Console.CursorLeft = left;
             Console.CursorTop = where;

@@ -29,36 +29,36 @@ namespace PacMap.Tracer
         public void Status(object sender, ProgressChangedEventArgs e)
 	    {
 		    // Reports whose UserState is not an AppStatus count as Ready.
-		    AppStatus e2 = AppStatus.Ready; // appstatus zero (0) stands for ready, so is default value
+		    AppStatus status = AppStatus.Ready; // appstatus zero (0) stands for ready, so is default value
 
-		    AppStatus? prom = e.UserState as AppStatus?;
+		    AppStatus? reportedStatus = e.UserState as AppStatus?;
 		
-		    if(prom != null)
+		    if(reportedStatus != null)
 		    {
-			    e2 = prom.Value;
+			    status = reportedStatus.Value;
 		    }
 
-		    if(e2 != lastState)
+		    if(status != lastState)
 		    {
-			    text = translateStatus[e2];
-			    lastState = e2;
+			    text = translateStatus[status];
+			    lastState = status;
 		    }
 
 		    // The first non-Ready report opens a new operation and shows no percentage yet.
-		    if(e2 != AppStatus.Ready && !activated && e.ProgressPercentage != 100)
+		    if(status != AppStatus.Ready && !activated && e.ProgressPercentage != 100)
 		    {
 			    Program.ProgressBar.NewOperation(text);
 			    activated = true;
 			    completed = false;
 		    }
 
-		    else if(e2 != AppStatus.Ready && e.ProgressPercentage != lastPercentage 
+		    else if(status != AppStatus.Ready && e.ProgressPercentage != lastPercentage 
 			    && activated && e.ProgressPercentage != 100)
 		    {
 			    Program.ProgressBar.ShowProgressOperation(sender, e);
 		    }
 
-		    else if(e2 != AppStatus.Ready && e.ProgressPercentage != lastPercentage
+		    else if(status != AppStatus.Ready && e.ProgressPercentage != lastPercentage
 			    && activated && e.ProgressPercentage == 100 && !completed)
 		    {
 			    Program.ProgressBar.CompleteOperation();

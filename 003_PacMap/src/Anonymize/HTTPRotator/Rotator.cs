@@ -77,7 +77,7 @@ namespace PacMap.Anonymize.HTTPRotator
                     // check cannot clear it.
                     if (item.ReplaceAlways) doTheReplacement = true;
 
-                    if (item.ReplaceOnlyIfFindedExactExpression)
+                    if (item.ReplaceOnlyIfFoundExactExpression)
                     {
                         if (currentContent == item.WhatToBeReplaced) doTheReplacement = true;
                     }
@@ -106,12 +106,12 @@ namespace PacMap.Anonymize.HTTPRotator
                             if (valueTransaction != null)
                             {
                                 requestToTheTransaction = currentContent;
-                                Int32 currentNumString;
+                                Int32 currentNumber;
                                 // A non-numeric value is left unchanged, but it is still written
                                 // back.
-                                if (int.TryParse(requestToTheTransaction, out currentNumString))
+                                if (int.TryParse(requestToTheTransaction, out currentNumber))
                                 {
-                                    Int32 afterValueTransformation = valueTransaction.Run(currentNumString);
+                                    Int32 afterValueTransformation = valueTransaction.Run(currentNumber);
                                     requestToTheTransaction = afterValueTransformation.ToString();
                                 }
                             }
@@ -146,7 +146,7 @@ namespace PacMap.Anonymize.HTTPRotator
         static public Rotator Import(XElement element)
         {
             Rotator result = new Rotator();
-            Boolean isCorrect = false;
+            Boolean hasError = false;
 
             IEnumerable<XElement> items = element.Elements("item");
             if (items != null)
@@ -182,10 +182,9 @@ namespace PacMap.Anonymize.HTTPRotator
                 }
             }
 
-            // The local flag here means "has error", which is why it is inverted below.
-            if (result.lastError != null) isCorrect = true;
+            if (result.lastError != null) hasError = true;
 
-            result.isCorrect = !isCorrect;
+            result.isCorrect = !hasError;
             return result;
         }
 
@@ -200,12 +199,12 @@ namespace PacMap.Anonymize.HTTPRotator
             if (collection.Count != 0)
             {
                 XElement item;
-                foreach (RotatorItem fileRot in collection)
+                foreach (RotatorItem rotatorItem in collection)
                 {
                     item = new XElement("item");
                     item.SetAttributeValue("name", "rotator-item");
 
-                    item.SetAttributeValue("rotate", fileRot.ToString());
+                    item.SetAttributeValue("rotate", rotatorItem.ToString());
 
                     element.Add(item);
                 }

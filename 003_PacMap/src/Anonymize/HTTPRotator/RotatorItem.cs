@@ -17,7 +17,7 @@ namespace PacMap.Anonymize.HTTPRotator
         /// </summary>
         private bool isEmpty = false;
         private bool isCorrect = false;
-        private bool replaceOnlyIfFindedExactExp = false;
+        private bool replaceOnlyIfFoundExactExp = false;
         private bool replaceAlways = false;
         private bool isOverriden = false;
 
@@ -78,13 +78,13 @@ namespace PacMap.Anonymize.HTTPRotator
 
         /// <summary>
         /// Returns whether the rotator should replace 
-        /// only value finded exact as an expression.
+        /// only a value found exactly as the expression.
         /// </summary>
-        public bool ReplaceOnlyIfFindedExactExpression
+        public bool ReplaceOnlyIfFoundExactExpression
         {
             get
             {
-                return replaceOnlyIfFindedExactExp;
+                return replaceOnlyIfFoundExactExp;
             }
         }
 
@@ -169,7 +169,7 @@ namespace PacMap.Anonymize.HTTPRotator
                 string repl = this.whatToReplace;
                 // Exact-match patterns are written back in single quotes, even when they were
                 // parsed with double quotes.
-                if (replaceOnlyIfFindedExactExp)
+                if (replaceOnlyIfFoundExactExp)
                     repl = "'" + repl + "'";
 
                 // Format is "target:pattern#content", or "target:pattern#!transaction" when a
@@ -208,7 +208,7 @@ namespace PacMap.Anonymize.HTTPRotator
                 refers.collectionTarget = ct;
                 refers.whatToReplace = wtbr;
                 refers.replacingContent = rc;
-                refers.replaceOnlyIfFindedExactExp = exactexpression;
+                refers.replaceOnlyIfFoundExactExp = exactexpression;
             }
             else
                 refers.isCorrect = false;
@@ -281,8 +281,8 @@ namespace PacMap.Anonymize.HTTPRotator
                 AnonTransaction transaction = null;
                 // A replacement starting with '!' and naming a valid transaction takes the place
                 // of the literal content. Otherwise the text is kept as it is.
-                bool isOberriden = TestForOverridingTransaction(refers.replacingContent, out transaction);
-                if (isOberriden)
+                bool isOverridden = TestForOverridingTransaction(refers.replacingContent, out transaction);
+                if (isOverridden)
                 {
                     refers.isEmpty = false;
                     refers.isCorrect = true;
@@ -323,33 +323,33 @@ namespace PacMap.Anonymize.HTTPRotator
                     bywhathalfresult.Substring(bywhathalfresult.Length - 1, 1) == ")"
                     )
                 {
-                    IList<string> spltitems = new List<string>();
-                    spltitems.Add(bywhathalfresult.Substring(0, 3));
-                    spltitems.Add(bywhathalfresult.Substring(4, bywhathalfresult.Length - 5));
+                    IList<string> splitItems = new List<string>();
+                    splitItems.Add(bywhathalfresult.Substring(0, 3));
+                    splitItems.Add(bywhathalfresult.Substring(4, bywhathalfresult.Length - 5));
                     // jmeno + parametr
 
-                    if (spltitems[0] == "AVT")
+                    if (splitItems[0] == "AVT")
                     {
                         // pokud je zacatek shodny s AVT
                         succeeded = true;
-                        transaction = new AnonValueTransaction(spltitems[1]);
+                        transaction = new AnonValueTransaction(splitItems[1]);
                     }
 
                     
 
-                    if (spltitems[0] == "ADT")
+                    if (splitItems[0] == "ADT")
                     {
                         // pokud je zacatek shodny s ADT
                         succeeded = true;
-                        transaction = new AnonDateTransaction(spltitems[1]);
+                        transaction = new AnonDateTransaction(splitItems[1]);
                     }
 
 
-                    if (spltitems[0] == "AST")
+                    if (splitItems[0] == "AST")
                     {
                         // pokud je zacatek shodny s AST
                         succeeded = true;
-                        transaction = new AnonStringTransaction(spltitems[1]);
+                        transaction = new AnonStringTransaction(splitItems[1]);
                     }
                 }
             }

@@ -840,40 +840,40 @@ namespace PacMap.Anonymize.Transactions
         {
             #region Prepare 123 array
 
-            IList<char> z = new List<char>();
+            IList<char> digits = new List<char>();
             // ASCII codes 48-57 are the digits 0-9.
             for (int i = 48; i <= 57; i++)
             {
-                z.Add((char)i);
+                digits.Add((char)i);
             }
 
-            only_123 = z.ToArray();
+            only_123 = digits.ToArray();
 
             #endregion
 
             #region Prepare abc array
 
-            IList<char> zz = new List<char>();
+            IList<char> lowerLetters = new List<char>();
             // ASCII codes 97-122 are the lowercase letters a-z.
             for (int i = 97; i <= 122; i++)
             {
-                zz.Add((char)i);
+                lowerLetters.Add((char)i);
             }
 
-            only_abc = zz.ToArray();
+            only_abc = lowerLetters.ToArray();
 
             #endregion
 
             #region Prepare ABC array
 
-            IList<char> zzz = new List<char>();
+            IList<char> upperLetters = new List<char>();
             // ASCII codes 65-90 are the uppercase letters A-Z.
             for (int i = 65; i <= 90; i++)
             {
-                zzz.Add((char)i);
+                upperLetters.Add((char)i);
             }
 
-            only_ABC = zzz.ToArray();
+            only_ABC = upperLetters.ToArray();
 
             #endregion
         }
@@ -1250,8 +1250,8 @@ namespace PacMap.Anonymize.Transactions
 
                 #region Convert by to ENUM
 
-                AbsEnum bywh = ToAbc(by);
-                IList<char> b = PrepareRandomCollection(bywh);
+                AbsEnum byWhat = ToAbc(by);
+                IList<char> b = PrepareRandomCollection(byWhat);
 
                 #endregion
 
@@ -1396,8 +1396,8 @@ namespace PacMap.Anonymize.Transactions
 
             if (byRandom)
             {
-                AbsEnum bywh = ToAbc(by);
-                IList<char> b = PrepareRandomCollection(bywh);
+                AbsEnum byWhat = ToAbc(by);
+                IList<char> b = PrepareRandomCollection(byWhat);
 
                 for (int j = 1; j <= newLength; j++)
                 {

@@ -423,11 +423,11 @@ namespace PacMap.Anonymize.Templates.Items
                 {
                     // A rotator that fails validation is not stored, so the field keeps the value
                     // Clear gave it, and Export then omits it.
-                    Rotator rotatorR = Rotator.Import(rotator);
-                    if (rotatorR.IsCorrect)
-                        ___Anon__HTTP__GET__TextRotator = rotatorR;
+                    Rotator importedRotator = Rotator.Import(rotator);
+                    if (importedRotator.IsCorrect)
+                        ___Anon__HTTP__GET__TextRotator = importedRotator;
                     else
-                        AppSettings.AddNewError(String.Format("{0} rotator - rotator is not in correct state - {1}", optionName, rotatorR.LastError));
+                        AppSettings.AddNewError(String.Format("{0} rotator - rotator is not in correct state - {1}", optionName, importedRotator.LastError));
                 }
                 #endregion
             }
@@ -449,11 +449,11 @@ namespace PacMap.Anonymize.Templates.Items
                 #region CONNECT_rotator
                 if (CONNECT_rotator != null)
                 {
-                    Rotator rotatorR = Rotator.Import(CONNECT_rotator);
-                    if (rotatorR.IsCorrect)
-                        ___Anon__HTTP__CONNECT__TextRotator = rotatorR;
+                    Rotator importedRotator = Rotator.Import(CONNECT_rotator);
+                    if (importedRotator.IsCorrect)
+                        ___Anon__HTTP__CONNECT__TextRotator = importedRotator;
                     else
-                        AppSettings.AddNewError(String.Format("{0} rotator - rotator is not in correct state - {1}", optionName, rotatorR.LastError));
+                        AppSettings.AddNewError(String.Format("{0} rotator - rotator is not in correct state - {1}", optionName, importedRotator.LastError));
                 }
                 #endregion
             }
@@ -475,11 +475,11 @@ namespace PacMap.Anonymize.Templates.Items
                 #region DELETE_rotator
                 if (DELETE_rotator != null)
                 {
-                    Rotator rotatorR = Rotator.Import(DELETE_rotator);
-                    if (rotatorR.IsCorrect)
-                        ___Anon__HTTP__DELETE__TextRotator = rotatorR;
+                    Rotator importedRotator = Rotator.Import(DELETE_rotator);
+                    if (importedRotator.IsCorrect)
+                        ___Anon__HTTP__DELETE__TextRotator = importedRotator;
                     else
-                        AppSettings.AddNewError(String.Format("{0} rotator - rotator is not in correct state - {1}", optionName, rotatorR.LastError));
+                        AppSettings.AddNewError(String.Format("{0} rotator - rotator is not in correct state - {1}", optionName, importedRotator.LastError));
                 }
                 #endregion
             }
@@ -501,11 +501,11 @@ namespace PacMap.Anonymize.Templates.Items
                 #region HEAD_rotator
                 if (HEAD_rotator != null)
                 {
-                    Rotator rotatorR = Rotator.Import(HEAD_rotator);
-                    if (rotatorR.IsCorrect)
-                        ___Anon__HTTP__HEAD__TextRotator = rotatorR;
+                    Rotator importedRotator = Rotator.Import(HEAD_rotator);
+                    if (importedRotator.IsCorrect)
+                        ___Anon__HTTP__HEAD__TextRotator = importedRotator;
                     else
-                        AppSettings.AddNewError(String.Format("{0} rotator - rotator is not in correct state - {1}", optionName, rotatorR.LastError));
+                        AppSettings.AddNewError(String.Format("{0} rotator - rotator is not in correct state - {1}", optionName, importedRotator.LastError));
                 }
                 #endregion
             }
@@ -527,11 +527,11 @@ namespace PacMap.Anonymize.Templates.Items
                 #region OPTIONS_rotator
                 if (OPTIONS_rotator != null)
                 {
-                    Rotator rotatorR = Rotator.Import(OPTIONS_rotator);
-                    if (rotatorR.IsCorrect)
-                        ___Anon__HTTP__OPTIONS__TextRotator = rotatorR;
+                    Rotator importedRotator = Rotator.Import(OPTIONS_rotator);
+                    if (importedRotator.IsCorrect)
+                        ___Anon__HTTP__OPTIONS__TextRotator = importedRotator;
                     else
-                        AppSettings.AddNewError(String.Format("{0} rotator - rotator is not in correct state - {1}", optionName, rotatorR.LastError));
+                        AppSettings.AddNewError(String.Format("{0} rotator - rotator is not in correct state - {1}", optionName, importedRotator.LastError));
                 }
                 #endregion
             }
@@ -553,11 +553,11 @@ namespace PacMap.Anonymize.Templates.Items
                 #region POST_rotator
                 if (POST_rotator != null)
                 {
-                    Rotator rotatorR = Rotator.Import(POST_rotator);
-                    if (rotatorR.IsCorrect)
-                        ___Anon__HTTP__POST__TextRotator = rotatorR;
+                    Rotator importedRotator = Rotator.Import(POST_rotator);
+                    if (importedRotator.IsCorrect)
+                        ___Anon__HTTP__POST__TextRotator = importedRotator;
                     else
-                        AppSettings.AddNewError(String.Format("{0} rotator - rotator is not in correct state - {1}", optionName, rotatorR.LastError));
+                        AppSettings.AddNewError(String.Format("{0} rotator - rotator is not in correct state - {1}", optionName, importedRotator.LastError));
                 }
                 #endregion
             }
@@ -579,11 +579,11 @@ namespace PacMap.Anonymize.Templates.Items
                 #region PUT_rotator
                 if (PUT_rotator != null)
                 {
-                    Rotator rotatorR = Rotator.Import(PUT_rotator);
-                    if (rotatorR.IsCorrect)
-                        ___Anon__HTTP__PUT__TextRotator = rotatorR;
+                    Rotator importedRotator = Rotator.Import(PUT_rotator);
+                    if (importedRotator.IsCorrect)
+                        ___Anon__HTTP__PUT__TextRotator = importedRotator;
                     else
-                        AppSettings.AddNewError(String.Format("{0} rotator - rotator is not in correct state - {1}", optionName, rotatorR.LastError));
+                        AppSettings.AddNewError(String.Format("{0} rotator - rotator is not in correct state - {1}", optionName, importedRotator.LastError));
                 }
                 #endregion
             }
@@ -605,11 +605,11 @@ namespace PacMap.Anonymize.Templates.Items
                 #region TRACE_rotator
                 if (TRACE_rotator != null)
                 {
-                    Rotator rotatorR = Rotator.Import(TRACE_rotator);
-                    if (rotatorR.IsCorrect)
-                        ___Anon__HTTP__TRACE__TextRotator = rotatorR;
+                    Rotator importedRotator = Rotator.Import(TRACE_rotator);
+                    if (importedRotator.IsCorrect)
+                        ___Anon__HTTP__TRACE__TextRotator = importedRotator;
                     else
-                        AppSettings.AddNewError(String.Format("{0} rotator - rotator is not in correct state - {1}", optionName, rotatorR.LastError));
+                        AppSettings.AddNewError(String.Format("{0} rotator - rotator is not in correct state - {1}", optionName, importedRotator.LastError));
                 }
                 #endregion
             }
@@ -697,11 +697,11 @@ namespace PacMap.Anonymize.Templates.Items
             #region HTTP__rotator
             if (rotatorLast != null)
             {
-                Rotator rotatorR = Rotator.Import(rotatorLast);
-                if (rotatorR.IsCorrect)
-                    ___Anon__HTTP__TextRotator = rotatorR;
+                Rotator importedRotator = Rotator.Import(rotatorLast);
+                if (importedRotator.IsCorrect)
+                    ___Anon__HTTP__TextRotator = importedRotator;
                 else
-                    AppSettings.AddNewError(String.Format("{0} rotator - rotator is not in correct state - {1}", optionName_, rotatorR.LastError));
+                    AppSettings.AddNewError(String.Format("{0} rotator - rotator is not in correct state - {1}", optionName_, importedRotator.LastError));
             }
             #endregion
 

@@ -666,7 +666,7 @@ namespace PacMap.Anonymize.Templates.Items
         public XElement Export()
         {
             XElement temp, tempIP_Source, tempIP_Destination, tempIP_Local, tempIP_Remote, tempTos, tempIdent;
-            XElement tempFieleds, tempTtl, tempFragOffs, tempContent;
+            XElement tempFlags, tempTtl, tempFragOffs, tempContent;
             temp = new XElement("protocol");
             temp.SetAttributeValue("name", "IPv4");
 
@@ -682,7 +682,7 @@ namespace PacMap.Anonymize.Templates.Items
             tempIP_Remote = new XElement("option");
             tempTos = new XElement("option");
             tempIdent = new XElement("option");
-            tempFieleds = new XElement("option");
+            tempFlags = new XElement("option");
             tempFragOffs = new XElement("option");
             tempTtl = new XElement("option");
             tempContent = new XElement("option");
@@ -693,7 +693,7 @@ namespace PacMap.Anonymize.Templates.Items
             tempIP_Remote.SetAttributeValue("name", "remote-ip");
             tempTos.SetAttributeValue("name", "tos");
             tempIdent.SetAttributeValue("name", "identification");
-            tempFieleds.SetAttributeValue("name", "flags");
+            tempFlags.SetAttributeValue("name", "flags");
             tempFragOffs.SetAttributeValue("name", "fragment-offset");
             tempTtl.SetAttributeValue("name", "ttl");
             tempContent.SetAttributeValue("name", "content");
@@ -706,7 +706,7 @@ namespace PacMap.Anonymize.Templates.Items
 
             tempTos.SetAttributeValue("anon", ___Anon__IPv4__Tos.ConvertToString());
             tempIdent.SetAttributeValue("anon", ___Anon__IPv4__Identification.ConvertToString());
-            tempFieleds.SetAttributeValue("anon", ___Anon__IPv4__Flags.ConvertToString());
+            tempFlags.SetAttributeValue("anon", ___Anon__IPv4__Flags.ConvertToString());
             tempFragOffs.SetAttributeValue("anon", ___Anon__IPv4__Fragment.ConvertToString());
 
             // TTL is written as the transaction's Command text under "value-action", mirroring the
@@ -741,7 +741,7 @@ namespace PacMap.Anonymize.Templates.Items
             if (___Anon__IPv4__Identification == AnonymizationType.Static)
             { tempIdent.SetAttributeValue("replace", string.Format("0x{0:X}", ___Anon__IPv4__Identification_ReplaceWith)); }
             if (___Anon__IPv4__Flags == AnonymizationType.Static)
-            { tempFieleds.SetAttributeValue("replace", string.Format("0x{0:X}", ___Anon__IPv4__Flags_ReplaceWith)); }
+            { tempFlags.SetAttributeValue("replace", string.Format("0x{0:X}", ___Anon__IPv4__Flags_ReplaceWith)); }
             if (___Anon__IPv4__Fragment == AnonymizationType.Static)
             { tempFragOffs.SetAttributeValue("replace", string.Format("0x{0:X}", ___Anon__IPv4__Fragment_ReplaceWith)); }
 
@@ -756,7 +756,7 @@ namespace PacMap.Anonymize.Templates.Items
             temp.Add(tempIP_Destination);
             temp.Add(tempTos);
             temp.Add(tempIdent);
-            temp.Add(tempFieleds);
+            temp.Add(tempFlags);
             temp.Add(tempFragOffs);
             temp.Add(tempTtl);
             temp.Add(tempContent);

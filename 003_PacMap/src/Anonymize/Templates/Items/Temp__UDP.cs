@@ -370,50 +370,50 @@ namespace PacMap.Anonymize.Templates.Items
             if (this.template.IsEmpty) { return result; }
 
             // create options
-            XElement opt1 = new XElement("option");
-            XElement opt2 = new XElement("option");
-            XElement opt3 = new XElement("option");
-            XElement opt4 = new XElement("option");
+            XElement source_port = new XElement("option");
+            XElement destination_port = new XElement("option");
+            XElement local_port = new XElement("option");
+            XElement remote_port = new XElement("option");
             // All five options are always written, even for rules still at their defaults, so a
             // round trip through Import keeps every field.
-            XElement opt5 = new XElement("option");
+            XElement content = new XElement("option");
 
             // write options
-            opt1.SetAttributeValue("name", "source-port");
-            opt2.SetAttributeValue("name", "destination-port");
-            opt3.SetAttributeValue("name", "local-port");
-            opt4.SetAttributeValue("name", "remote-port");
-            opt5.SetAttributeValue("name", "content");
+            source_port.SetAttributeValue("name", "source-port");
+            destination_port.SetAttributeValue("name", "destination-port");
+            local_port.SetAttributeValue("name", "local-port");
+            remote_port.SetAttributeValue("name", "remote-port");
+            content.SetAttributeValue("name", "content");
 
             // values
-            opt1.SetAttributeValue("value-action", ___Anon__UDP__Source.Command);
-            opt2.SetAttributeValue("value-action", ___Anon__UDP__Destination.Command);
-            opt3.SetAttributeValue("value-action", ___Anon__UDP__Local.Command);
-            opt4.SetAttributeValue("value-action", ___Anon__UDP__Remote.Command);
+            source_port.SetAttributeValue("value-action", ___Anon__UDP__Source.Command);
+            destination_port.SetAttributeValue("value-action", ___Anon__UDP__Destination.Command);
+            local_port.SetAttributeValue("value-action", ___Anon__UDP__Local.Command);
+            remote_port.SetAttributeValue("value-action", ___Anon__UDP__Remote.Command);
             // The replace byte is written only for Static, matching Import, which reads it only in
             // that case.
-            opt5.SetAttributeValue("content-anon", ___Anon__UDP__Content.ConvertToString());
+            content.SetAttributeValue("content-anon", ___Anon__UDP__Content.ConvertToString());
 
             if (___Anon__UDP__Content == AnonContentType.Static) {
                 // Hex is written with the "0x" prefix and no padding, so 15 becomes "0xF". The
                 // prefix is what makes Import take the hex branch.
-                opt5.SetAttributeValue("replace", string.Format("0x{0:X}", (byte)___Anon__UDP__Content_ReplaceWith));
+                content.SetAttributeValue("replace", string.Format("0x{0:X}", ___Anon__UDP__Content_ReplaceWith));
             }
 
             // masks
-            opt1.SetAttributeValue("mask", ___Anon__UDP__Source_Mask.ToString());
-            opt2.SetAttributeValue("mask", ___Anon__UDP__Destination_Mask.ToString());
-            opt3.SetAttributeValue("mask", ___Anon__UDP__Local_Mask.ToString());
-            opt4.SetAttributeValue("mask", ___Anon__UDP__Remote_Mask.ToString());
+            source_port.SetAttributeValue("mask", ___Anon__UDP__Source_Mask.ToString());
+            destination_port.SetAttributeValue("mask", ___Anon__UDP__Destination_Mask.ToString());
+            local_port.SetAttributeValue("mask", ___Anon__UDP__Local_Mask.ToString());
+            remote_port.SetAttributeValue("mask", ___Anon__UDP__Remote_Mask.ToString());
 
             // Options are appended in the order local, remote, source, destination, content, which
             // differs from the order they were built in. Import finds each option by name, so the
             // order only affects how the XML reads.
-            result.Add(opt3);
-            result.Add(opt4);
-            result.Add(opt1);
-            result.Add(opt2);
-            result.Add(opt5);
+            result.Add(local_port);
+            result.Add(remote_port);
+            result.Add(source_port);
+            result.Add(destination_port);
+            result.Add(content);
 
             return result;
 
