@@ -62,7 +62,7 @@ namespace PacMap.Packet
         /// When the frame was captured whole, both sizes are updated. When it was truncated, the
         /// original length is kept and only the captured size changes.
         /// </summary>
-        public void ChangeFrameLenghtInformation(Int32 originalSize, Int32 capturedSize)
+        public void ChangeFrameLengthInformation(Int32 originalSize, Int32 capturedSize)
         {
             if (originalPacketSize == capturedPacketSize)
             {

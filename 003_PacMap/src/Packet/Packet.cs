@@ -288,7 +288,7 @@ namespace PacMap.Packet
                 // 14 + 14 + 2, which equals 16 + 14. The frame lengths become payload + 14, for
                 // example 40 + 14 = 54.
                 totalLength = 14 + 14 + 2 + packet.Length; // totalLength - change packet lenght
-                frame.ChangeFrameLenghtInformation( (packet.Length) + 12 + 2, (packet.Length) + 12 + 2);
+                frame.ChangeFrameLengthInformation( (packet.Length) + 12 + 2, (packet.Length) + 12 + 2);
             }
 
             // Without a re-saved payload, the buffer keeps the stream length. Only the 30 header

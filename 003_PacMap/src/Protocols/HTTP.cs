@@ -159,9 +159,9 @@ namespace PacMap.Protocols
 				{
 					byte[] byteData = new byte[rest];
 					
-					int data2 = data.Read(byteData, 0, rest);
+					int read = data.Read(byteData, 0, rest);
 					
-					if (data2 > 0)
+					if (read > 0)
 					{
 						this.byteContent = byteData;
 					}
@@ -319,9 +319,7 @@ namespace PacMap.Protocols
 				returnBytes = returnBytes.Concat(byteContent).ToList();
 			}
 			
-			byte[] returnBytes2 = returnBytes.ToArray();
-			
-			return returnBytes2;
+			return returnBytes.ToArray();
 		}
 		
 		public override void Anonymize()
@@ -416,11 +414,11 @@ namespace PacMap.Protocols
 			IList<object> returnList = new List<object>();
 			
 			IDictionary<string, object> mainInfo = new Dictionary<string, object>();
-			IList<KeyValuePair<Point, object>> informationIndexies = new List<KeyValuePair<Point, object>>();
+			IList<KeyValuePair<Point, object>> informationIndexes = new List<KeyValuePair<Point, object>>();
 			IList<string> greenInformation = new List<string>();
 			
 			returnList.Add(mainInfo);
-			returnList.Add(informationIndexies);
+			returnList.Add(informationIndexes);
 			returnList.Add(greenInformation);
 			
 			string protocolName = "Hypertext Transfer Protocol";
@@ -490,7 +488,7 @@ namespace PacMap.Protocols
 			Point mainPoint = new Point(1, this.TotalLength);
 			IList<KeyValuePair<Point, object>> subInfo = new List<KeyValuePair<Point, object>>();
 			
-			informationIndexies.Add(new KeyValuePair<Point, object>(mainPoint, subInfo));
+			informationIndexes.Add(new KeyValuePair<Point, object>(mainPoint, subInfo));
 			
 			//nested data indexes generation:
 			
@@ -506,23 +504,23 @@ namespace PacMap.Protocols
 				Point m2index = new Point(5, 4 + __get_target.Length);
 				Point m3index = new Point(5 + __get_target.Length + 1, 5 + __get_target.Length + version.Length);
 				
-				IList<KeyValuePair<Point, object>> informationIndexies2 = new List<KeyValuePair<Point, object>>();
+				IList<KeyValuePair<Point, object>> informationIndexes2 = new List<KeyValuePair<Point, object>>();
 				
-				informationIndexies2.Add(new KeyValuePair<Point, object>(m1index, null));
-				informationIndexies2.Add(new KeyValuePair<Point, object>(m2index, null));
-				informationIndexies2.Add(new KeyValuePair<Point, object>(m3index, null));
+				informationIndexes2.Add(new KeyValuePair<Point, object>(m1index, null));
+				informationIndexes2.Add(new KeyValuePair<Point, object>(m2index, null));
+				informationIndexes2.Add(new KeyValuePair<Point, object>(m3index, null));
 				
-				subInfo.Add(new KeyValuePair<Point, object>(headerIndex, informationIndexies2));
+				subInfo.Add(new KeyValuePair<Point, object>(headerIndex, informationIndexes2));
 			}
 			else if (actualCommand == CommandsEnum.Http)
 			{
 				//nested data indexes for Response-Line HTTP
 				
-				IList<KeyValuePair<Point, object>> informationIndexies2 = new List<KeyValuePair<Point, object>>();
+				IList<KeyValuePair<Point, object>> informationIndexes2 = new List<KeyValuePair<Point, object>>();
 				
 				Point m1index = new Point(1, version.Length);
 				
-				informationIndexies2.Add(new KeyValuePair<Point, object>(m1index, null));
+				informationIndexes2.Add(new KeyValuePair<Point, object>(m1index, null));
 				
 				string[] responseMessageParts = this.__http_serverResponded.Split(new char[] {' '}, StringSplitOptions.RemoveEmptyEntries);
 				
@@ -530,16 +528,16 @@ namespace PacMap.Protocols
 				// 10..12, with the phrase starting two bytes after the code.
 				Point m2index = new Point(version.Length + 1 + 1, version.Length + 1 + responseMessageParts[0].Length);
 				
-				informationIndexies2.Add(new KeyValuePair<Point, object>(m2index, null));
+				informationIndexes2.Add(new KeyValuePair<Point, object>(m2index, null));
 				
 				if (responseMessageParts.Count() >= 2)
 				{
 					Point m3index = new Point(m2index.Y + 1 + 1, m2index.Y + 1 + string.Join(" ", responseMessageParts.Skip(1)).Length);
 					
-					informationIndexies2.Add(new KeyValuePair<Point, object>(m3index, null));
+					informationIndexes2.Add(new KeyValuePair<Point, object>(m3index, null));
 				}
 				
-				subInfo.Add(new KeyValuePair<Point, object>(headerIndex, informationIndexies2));
+				subInfo.Add(new KeyValuePair<Point, object>(headerIndex, informationIndexes2));
 			}
 			else
 			{

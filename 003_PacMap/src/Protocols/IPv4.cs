@@ -161,22 +161,22 @@ namespace PacMap.Protocols
             byte[] fl = new byte[2];
             m.Read(fl, 0, 2);
             int f = (fl[0] << 8) + fl[1];
-            int GetFirst3Bits = 0xe000;
+            int mask = 0xe000;
             // Flags are the top 3 bits of the 16-bit word and the offset the low 13; 0x4000 gives
             // flags 2 (don't fragment) and offset 0.
-            this.flags = (f & GetFirst3Bits) >> 13;
+            this.flags = (f & mask) >> 13;
             // 0xffff minus 0xe000 is 0x1fff, the fragment offset mask.
-            GetFirst3Bits = 0xffff - GetFirst3Bits;
-            this.fo = f & GetFirst3Bits;
+            mask = 0xffff - mask;
+            this.fo = f & mask;
 
             // time to live
             r = m.ReadByte();
             ttl = r;
 
             // protocol
-            int rr = m.ReadByte();
+            int protocolNumber = m.ReadByte();
             // Indexing throws if the protocol number has no entry in ProtocolsNo.
-            this.protocol = ProtocolsInfo.ProtocolsNo[rr];
+            this.protocol = ProtocolsInfo.ProtocolsNo[protocolNumber];
             packet.Protocol = this.protocol.ToString();
 
             // header checksum
@@ -187,16 +187,16 @@ namespace PacMap.Protocols
             // ip addresses
             byte[] ip = new byte[4];
             m.Read(ip, 0, 4);
-            string ipp = GeneralExt.ConvertIPv4ToString(ip);
+            string address = GeneralExt.ConvertIPv4ToString(ip);
             // Setting through SourceIP and DestinationIP files each address into localIP or
             // remoteIP according to packet.Direction.
-            this.SourceIP = ipp;
+            this.SourceIP = address;
             this.Direction = packet.Direction;
 
             ip = new byte[4];
             m.Read(ip, 0, 4);
-            ipp = GeneralExt.ConvertIPv4ToString(ip);
-            this.DestinationIP = ipp;
+            address = GeneralExt.ConvertIPv4ToString(ip);
+            this.DestinationIP = address;
 
             // options
             {
@@ -242,10 +242,9 @@ namespace PacMap.Protocols
             get
             {
                 int checks = 0;
-                byte[] headerInput = new byte[ihl];
                 // With false the checksum bytes stay zero; the sixth 16-bit word is skipped
                 // anyway, so the stored value never affects the result.
-                headerInput = CreateHeader(false);
+                byte[] headerInput = CreateHeader(false);
 
                 IList<int> words = new List<int>();
 
@@ -279,7 +278,7 @@ namespace PacMap.Protocols
             }
         }
 
-        public bool IsHeaderCheckumCorrect
+        public bool IsHeaderChecksumCorrect
         {
             get
             {
@@ -440,7 +439,7 @@ namespace PacMap.Protocols
             packet.IPSource = SourceIP;
             packet.IPDestination = DestinationIP;
 
-            if (!IsHeaderCheckumCorrect && AppSettings.SetBadChecksumsToBad) hChecksum = 0;
+            if (!IsHeaderChecksumCorrect && AppSettings.SetBadChecksumsToBad) hChecksum = 0;
 
             // Recalculation runs after all fields change and overrides the zero set for bad
             // checksums just above.
@@ -454,7 +453,7 @@ namespace PacMap.Protocols
                     // For non-standard content the payload is mapped as raw bytes and re-wrapped
                     // in a plain Protocol, so the payload's own protocol parsing is lost.
                     var before = child.Save();
-                    object after = new byte[before.Length];
+                    object after;
                     a.AnonMap(before, out after,
                         GeneralExt.ConvertToAnonymizationType(packet.AnonSettings.IPv4.Content),
                         packet.AnonSettings.IPv4.Content_ReplaceWith, before.Length);
@@ -556,30 +555,30 @@ namespace PacMap.Protocols
             string two = String.Format("{0:X}", (OriginalHeaderChecksum & 0xff));
             if (two.Length == 1) two = "0" + two;
             checksum += "0x" + one.ToLower() + two.ToLower();
-            if (IsHeaderCheckumCorrect) checksum += " [correct]";
+            if (IsHeaderChecksumCorrect) checksum += " [correct]";
             else checksum += " [bad]";
 
             string source = String.Format("Source: {0}", SourceIP);
             string destination = String.Format("Destination: {0}", DestinationIP);
 
-            IDictionary<string, object> innerDickt = new Dictionary<string, object>();
-            innerDickt[ver] = null;
-            innerDickt[ihl] = null;
-            innerDickt[dsecn] = null;
-            innerDickt[tl] = null;
-            innerDickt[id] = null;
-            innerDickt[flags] = flagsObject;
-            innerDickt[fo] = null;
-            innerDickt[ttl] = null;
-            innerDickt[protocol] = null;
-            innerDickt[checksum] = null;
-            innerDickt[source] = null;
-            innerDickt[destination] = null;
+            IDictionary<string, object> innerDict = new Dictionary<string, object>();
+            innerDict[ver] = null;
+            innerDict[ihl] = null;
+            innerDict[dsecn] = null;
+            innerDict[tl] = null;
+            innerDict[id] = null;
+            innerDict[flags] = flagsObject;
+            innerDict[fo] = null;
+            innerDict[ttl] = null;
+            innerDict[protocol] = null;
+            innerDict[checksum] = null;
+            innerDict[source] = null;
+            innerDict[destination] = null;
 
-            dict[sum] = innerDickt;
+            dict[sum] = innerDict;
 
             // Points are 1-based byte ranges (first, last) within the header, in the same order as
-            // the fields in innerDickt.
+            // the fields in innerDict.
             Point whole = new Point(1, this.ihl);
             // Version and header length share byte 1, so both spans are (1,1).
             Point one1 = new Point(1, 1);
@@ -624,34 +623,28 @@ namespace PacMap.Protocols
 
         public override string ToString()
         {
-            string lip = "";
-            string rip = "";
+            string source = "";
+            string destination = "";
             // Chooses source then destination by Direction; a host address is printed first when
             // it sends.
             if (Direction == Direction.LocalToRemote)
             {
-                lip = lip.Insert(0, localIP);
+                source = source.Insert(0, localIP);
             }
             else
             {
-                lip = lip.Insert(0, remoteIP);
+                source = source.Insert(0, remoteIP);
             }
             if (Direction == Direction.RemoteToLocal)
             {
-                rip = rip.Insert(0, localIP);
+                destination = destination.Insert(0, localIP);
             }
             else
             {
-                rip = rip.Insert(0, remoteIP);
+                destination = destination.Insert(0, remoteIP);
             }
 
-            string version = "    ";
-            version = version.Insert(0, protocol.ToString());
-
-            string s = "";
-            s = String.Format("{0} -> {1} {2} {3}B", lip, rip, protocol, packet.Frame.OriginalPacketSize);
-
-            return s;
+            return String.Format("{0} -> {1} {2} {3}B", source, destination, protocol, packet.Frame.OriginalPacketSize);
         }
     }
 }

@@ -18,19 +18,19 @@ namespace PacMap.Protocols
 
             Stream s = new MemoryStream(input);
             
-            byte[] b0101 = new byte[2];
-            s.Read(b0101, 0, 2);
+            byte[] versionAndClass = new byte[2];
+            s.Read(versionAndClass, 0, 2);
             // Keeps the low nibble of the first byte and the high nibble of the second, for
             // example bytes 0x6A,0xB3 give 0xAB.
-            trafficClass = ((b0101[0] << 8 | b0101[1])&((15 << 8) + 240)) >> 4;
-            byte[] b = new byte[2];
-            s.Read(b, 0, 2);
+            trafficClass = ((versionAndClass[0] << 8 | versionAndClass[1])&((15 << 8) + 240)) >> 4;
+            byte[] flowLabelBytes = new byte[2];
+            s.Read(flowLabelBytes, 0, 2);
             // The flow label is 20 bits: the low nibble of byte 1 then bytes 2 and 3, for example
             // 0x3,0x12,0x34 give 0x31234.
-            flowLabel = (b0101[1] & 15) << 16 | b[0] << 8 | b[1];
-            byte[] b1 = new byte[2];
-            s.Read(b1, 0, 2);
-            payloadLength = b1[0] << 8 | b1[1];
+            flowLabel = (versionAndClass[1] & 15) << 16 | flowLabelBytes[0] << 8 | flowLabelBytes[1];
+            byte[] payloadLengthBytes = new byte[2];
+            s.Read(payloadLengthBytes, 0, 2);
+            payloadLength = payloadLengthBytes[0] << 8 | payloadLengthBytes[1];
 
             // The leading $09 is a colour code for console output; ToString strips such codes
             // through CleanColors.
@@ -44,8 +44,8 @@ namespace PacMap.Protocols
             
             // Everything after the fixed header bytes read so far is handed to the child layer.
             int restLength = (int)(s.Length - s.Position);
-            byte[] cont = new byte[restLength];
-            s.Read(cont, 0, restLength);
+            byte[] rest = new byte[restLength];
+            s.Read(rest, 0, restLength);
             int workingNo = ProtocolsInfo.GetProtocolNo(nextHeaderProtocol);
            
             if (workingNo <= 44)
@@ -72,7 +72,7 @@ namespace PacMap.Protocols
                      break;
                 case(59): /* no next header - IP/v4 or IP/v6 */
                      { 
-                         child = new IPv6_NoNextHeader(cont, packet);
+                         child = new IPv6_NoNextHeader(rest, packet);
                      }
                      break;
                 case(60): /* destiation options - IP/v4 or IP/v6 */

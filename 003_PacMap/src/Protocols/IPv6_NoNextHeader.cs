@@ -14,7 +14,7 @@ namespace PacMap.Protocols {
 			Stream stream = new MemoryStream(input);
 			packet.Info = "$01" + shortName;
 			packet.ProtocolNo = ProtocolsInfo.GetProtocolNo(protocol);
-			ParseAdresses(stream);
+			ParseAddresses(stream);
 			int __restLength = (int)(stream.Length - stream.Position);
 			byte[] rest = new byte[__restLength];
 			int read = stream.Read(rest, 0, __restLength);

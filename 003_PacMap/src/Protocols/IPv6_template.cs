@@ -54,7 +54,7 @@ namespace PacMap.Protocols
         /// from the next 16 bytes. The return value of Read is not checked, so a short stream
         /// leaves stale bytes in the buffer.
         /// </summary>
-        protected void ParseAdresses(Stream stream)
+        protected void ParseAddresses(Stream stream)
         {
             stream.Read(this.source, 0, 16);
             stream.Read(this.destination, 0, 16);

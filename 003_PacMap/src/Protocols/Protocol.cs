@@ -16,7 +16,7 @@ namespace PacMap.Protocols
     protected Packet.Packet packet;
     protected string mainInformation = "";
     protected string shortName = "";
-    protected int totalLngth;
+    protected int totalLength;
 
     public Protocol(byte[] input, Packet.Packet owner)
     {
@@ -24,7 +24,7 @@ namespace PacMap.Protocols
       packet = owner;
       // The length is taken once here, so it still holds the original size even if Anonymize later
       // replaces content.
-      totalLngth = content.Length;
+      totalLength = content.Length;
     }
     
     /// <summary>
@@ -67,7 +67,7 @@ namespace PacMap.Protocols
     /// </summary>
     public int TotalLength
     {
-      get { return totalLngth; }
+      get { return totalLength; }
     }
         
     /// <summary>

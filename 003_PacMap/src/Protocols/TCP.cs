@@ -58,8 +58,7 @@ namespace PacMap.Protocols {
 			const int bitMask_dataOffset = 240;
 			// The upper nibble is the header length in 32-bit words. For example, 0x50 gives 5,
 			// which means 20 bytes.
-			int __dataOffset = ((__chtmp_dataOffsetAndReserved & bitMask_dataOffset) >> 4);
-			dataOffset = __dataOffset;
+			dataOffset = ((__chtmp_dataOffsetAndReserved & bitMask_dataOffset) >> 4);
 			const int bitMask_reserved = 14;
 			int __reservedBits = ((__chtmp_dataOffsetAndReserved & bitMask_reserved) >> 1);
 			// When this is non-zero, parsing stops here. The flags, window, checksum, urgent
@@ -202,12 +201,12 @@ namespace PacMap.Protocols {
 			byte __chsr = 0;
 			if (__cb_ns) __chsr = 1;
 			__chtmp_dataOffsetAndReserved |= __chsr;
-			stream.WriteByte((byte)__chtmp_dataOffsetAndReserved);
+			stream.WriteByte(__chtmp_dataOffsetAndReserved);
 			byte __chtmp_flags = 0;
 			// Only the low eight flags go here, because NS was already written into the previous
 			// byte.
 			__chtmp_flags = (byte)(Flags & 255);
-			stream.WriteByte((byte)__chtmp_flags);
+			stream.WriteByte(__chtmp_flags);
 			byte[] winSize = new byte[2];
 			winSize[0] = (byte)((windowSize & 65280) >> 8);
 			winSize[1] = (byte)(windowSize & 255);
@@ -335,15 +334,15 @@ namespace PacMap.Protocols {
 			sequenceN = (uint)__sequenceNewObj;
 			acknowledgmentN = (uint)__acknowledgmentNewObj;
 			__flags = (int)__flagsNewObj;
-			__cb_ns = ((__flags & 256) >> 8) == 1 ? true : false;
-			__cb_cwr = ((__flags & 128) >> 7) == 1 ? true : false;
-			__cb_ece = ((__flags & 64) >> 6) == 1 ? true : false;
-			__cb_urg = ((__flags & 32) >> 5) == 1 ? true : false;
-			__cb_ack = ((__flags & 16) >> 4) == 1 ? true : false;
-			__cb_psh = ((__flags & 8) >> 3) == 1 ? true : false;
-			__cb_rst = ((__flags & 4) >> 2) == 1 ? true : false;
-			__cb_syn = ((__flags & 2) >> 1) == 1 ? true : false;
-			__cb_fin = ((__flags & 1) == 1) ? true : false;
+			__cb_ns = ((__flags & 256) >> 8) == 1;
+			__cb_cwr = ((__flags & 128) >> 7) == 1;
+			__cb_ece = ((__flags & 64) >> 6) == 1;
+			__cb_urg = ((__flags & 32) >> 5) == 1;
+			__cb_ack = ((__flags & 16) >> 4) == 1;
+			__cb_psh = ((__flags & 8) >> 3) == 1;
+			__cb_rst = ((__flags & 4) >> 2) == 1;
+			__cb_syn = ((__flags & 2) >> 1) == 1;
+			__cb_fin = (__flags & 1) == 1;
 			windowSize = (int)__windowSizeNewObj;
 			urgentPointer = (int)__urgentPointerNewObj;
 			hOptions = (byte[])__headerOptionsNewObj;
@@ -358,7 +357,7 @@ namespace PacMap.Protocols {
 				}
 
 				byte[] hold = child.Save();
-				object holdObject = new byte[hold.Length];
+				object holdObject;
 				_anonymizator.AnonMap(hold, out holdObject, GeneralExt.ConvertToAnonymizationType(packet.AnonSettings.TCP.Content), packet.AnonSettings.TCP.Content_ReplaceWith, hold.Length);
 				hold = (byte[])holdObject;
 				child = new Protocol(hold, packet);
