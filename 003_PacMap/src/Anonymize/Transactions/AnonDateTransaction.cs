@@ -156,7 +156,7 @@ namespace PacMap.Anonymize.Transactions {
         /// Formats as "Wed, 05 Mar 2014 09:07:03 GMT". Fixed English names keep the output the same
         /// under any current culture.
         /// </summary>
-        private string Converge(DateTime time) {
+        private string FormatHttpDate(DateTime time) {
             IDictionary<DayOfWeek, string> daysOfWeek = new Dictionary<DayOfWeek, string>() {
                 {DayOfWeek.Monday, "Mon"},
                 {DayOfWeek.Tuesday, "Tue"},
@@ -224,7 +224,7 @@ namespace PacMap.Anonymize.Transactions {
                 if(replacing) {
                     switch(this.content) {
                         case ReplacingContent.SingleDate:
-                            res = Converge(span.X);
+                            res = FormatHttpDate(span.X);
                             break;
                         case ReplacingContent.DateSpan:
                             // One generator serves every replaced value, so values drawn close
@@ -242,7 +242,7 @@ namespace PacMap.Anonymize.Transactions {
                             mod *= 100000000;
                             long t = span.X.Ticks + mod;
                             DateTime r = new DateTime(t);
-                            res = Converge(r);
+                            res = FormatHttpDate(r);
                             break;
                         default:
                             break;

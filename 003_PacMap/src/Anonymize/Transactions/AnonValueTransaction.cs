@@ -103,10 +103,9 @@ namespace PacMap.Anonymize.Transactions
                                         spanIsCorrect = true;
                                         isGlobal = true;
                                         assignmentIsValid = true;
-                                        Random r = random;
                                         // Both bounds can be drawn, so for 10,X,20 the value falls
                                         // in 10..20, and for equal bounds it is that value.
-                                        operatingValue = (int)(leftSubParameter + r.Next(rightSubParameter - leftSubParameter + 1));
+                                        operatingValue = leftSubParameter + random.Next(rightSubParameter - leftSubParameter + 1);
                                     }
                                     else lastError = "Random Anonmappings - right value must be greater or equal left value of span";
                                 }
@@ -184,10 +183,9 @@ namespace PacMap.Anonymize.Transactions
                 if (isGlobal) dynamicValue = operatingValue;
                 else
                 {
-                    Random r = random;
                     // One generator serves every call, so calls made close together differ; both
                     // bounds can be drawn.
-                    dynamicValue = span.X + r.Next(span.Y - span.X + 1);
+                    dynamicValue = span.X + random.Next(span.Y - span.X + 1);
                 }
 
                 if (valueType == AnonValueType.None) estimated = dynamicValue;
